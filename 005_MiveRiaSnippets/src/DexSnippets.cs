@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+
+using System.Windows.Forms;
+using System.IO;
+using Selbenix.Data;
+using Selbenix.Data.SQLCE;
+using Selbenix.Data.TableProcessor;
+
+namespace MiveRia.Snippets
+{
+    #region DexSnippets Object
+    public class DexSnippets
+    {
+        #region Snippet Updated Event Delegate
+
+        public delegate void SnippetListUpdatedEvent();
+        public event SnippetListUpdatedEvent SnippetListUpdated;
+
+        public List<string> SnippetsList = new List<string>();
+        public Dictionary<string, string> SnippetDict = new Dictionary<string, string>();
+
+        #endregion
+
+        public SQLData cCEData;
+        internal clsTableProcessor<tblSnippet> tpSnippet;
+        bool bInitialized = false;
+
+        public void RefreshSnippets()
+        {
+            try
+            {
+                // New instances replace the old collections rather than clearing them, so any
+                // caller still holding the previous list or dictionary keeps its old contents.
+                SnippetsList = new List<string>();
+                SnippetDict = new Dictionary<string, string>();
+                //# Get snippets
+                tblSnippet[] SSs = tpSnippet.FindByPopulatedCols(new tblSnippet());
+                if (SSs != null)
+                {
+                    foreach (tblSnippet SS in SSs)
+                    {
+                        SnippetsList.Add(SS.SnippetID.Value);
+                        // Dictionary.Add throws on a repeated snippet ID; the catch below then
+                        // swallows it, leaving both collections part-filled and the update event
+                        // unraised.
+                        SnippetDict.Add(SS.SnippetID.Value, SS.SnippetText.Value);
+                    }
+                }
+                //# Trigger Snippet List Update event
+                if (SnippetListUpdated != null) { SnippetListUpdated(); }
+            }
+            catch
+            {
+                ;//# Dont want to display error - wont be a big deal
+            }
+        }
+
+        public void Init()
+        {
+            // The flag is only set after the whole setup runs, so a call whose outer try failed
+            // can be retried.
+            if (bInitialized) { return; }
+            try
+            {
+                cCEData = new SQLData();
+                string DBfolder = Application.UserAppDataPath + "\\" + Application.ProductName;
+                if (!Directory.Exists(DBfolder)) { Directory.CreateDirectory(DBfolder); }
+                //# Connect to database
+                cCEData.DatabaseFileName = DBfolder + "\\DexSnippets.sdf";
+                clsResult Resutl = cCEData.GetConnected();
+                if (Resutl.Result != enResult.OK)
+                {
+                    throw new ApplicationException("Unable to connect to MiveRia Snippets database: " + Resutl.Result.ToString() + ": " + Resutl.ErrorMessage);
+                }
+                else
+                {
+                    //# Connect table processor
+                    try
+                    {
+                        // If this throws, tpSnippet stays null; RefreshSnippets then fails inside
+                        // its own catch, leaving the lists empty, and initialization is still
+                        // marked done.
+                        clsTableProcessor<tblSnippet>.EnsureTableExists(cCEData);
+                        tpSnippet = new clsTableProcessor<tblSnippet>(cCEData);
+                    }
+                    catch (Exception E)
+                    {
+                        MessageBox.Show("Error: " + E.ToString(), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    }
+                }
+                RefreshSnippets();
+                bInitialized = true;
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("Snippets Init failed");
+            }
+        }
+        /// <summary>
+        /// Expects Init to have created cCEData first.
+        /// </summary>
+        public void Dispose()
+        {
+            cCEData.Dispose();
+        }
+    }
+    #endregion
+
+}

@@ -1,0 +1,28 @@
+using System.Data;
+
+namespace Selbenix.Data
+{
+    /// <summary>
+    /// Values are not contiguous, so code must compare by name rather than assume sequential
+    /// numbering.
+    /// </summary>
+    public enum enResult
+    {
+      rSuccess = 0,
+      rConnectServerNotFound = 1,
+      rConnectPasswordIncorrect = 2,
+      rStatementError = 3,
+      rExceptionRaised = 5,
+      rLockTimeoutExceeded = 7
+    }
+
+  public class clsResult
+    {
+      public enResult Result;
+      public string ErrorMessage;
+      public string ErrorDetails;
+      public DataSet DataSet;
+      public int RecordsAffected;
+      public bool RecordRetrieved;
+    }
+}

@@ -1,0 +1,602 @@
+using System;
+using Microsoft.Win32;
+using System.Windows.Forms;
+
+using System.Data.SqlClient;
+using System.Data;
+using Selbenix.Data;
+
+namespace Selbenix.Data.SQL
+{    
+    public class clsRegistry
+    {
+        public string sServerName;
+        public string sDBName;
+        public string sUserID;
+        public string sPassword;
+        public string sRegKey;
+
+        public clsRegistry(string sKeyname)
+        {
+            if (sKeyname == "")
+            {
+                sKeyname = "MasterHR";
+            }
+            sRegKey = sKeyname;
+            ForceRegistryKeyExistance(sRegKey);
+        }
+
+        public void ForceRegistryKeyExistance(string sKeyname)
+        {            
+            RegistryKey soft = Registry.CurrentUser.OpenSubKey("SOFTWARE", true);
+            RegistryKey rk = soft.OpenSubKey(sKeyname);
+            if (rk == null)
+            {
+                soft.CreateSubKey(sKeyname);
+            }
+            soft.Close();
+        }
+
+        public string GetRegString(string sValueName)
+        {
+            RegistryKey rk;
+            string sRetVal;
+            rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\" + sRegKey, true);
+            if (rk != null)
+            {
+                try
+                {
+                    sRetVal = rk.GetValue(sValueName).ToString().Trim();
+                    rk.Close();
+                    return sRetVal;
+                }
+                catch
+                {
+                    return String.Empty;
+                }
+            }
+
+            return String.Empty;
+        }
+
+        public bool SetRegString(string sValueName, string sValue)
+        {
+            RegistryKey rk;
+            rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\" + sRegKey, true);
+            if (rk != null)
+            {
+                rk.SetValue(sValueName, sValue);
+                rk.Close();
+                return true;
+            }
+
+            return false;
+        }
+
+        public bool GetRegData()
+        {
+            RegistryKey rk;
+            try
+            {
+                rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\" + sRegKey, true);
+                if (rk != null)
+                {
+                    sPassword = rk.GetValue("DBPassword").ToString().Trim();
+                    sUserID = rk.GetValue("DBUser").ToString().Trim();
+                    sServerName = rk.GetValue("ServerName").ToString().Trim();
+                    sDBName = rk.GetValue("DBName").ToString().Trim();
+                    rk.Close();
+                }
+                return true;
+            }
+            catch
+            {
+                System.Windows.Forms.MessageBox.Show("System Connection Information Is Unavailable At This Time. Please check registry settings.", "Error", MessageBoxButtons.OK);
+                return false;
+            }
+        }
+    }
+
+    public class clsData : IDataAccessor, IDisposable
+    {
+        public clsRegistry cRegistry;
+        public SqlConnection pConnection;
+        public SqlDataAdapter pAdapter;
+        public string ServerName, UserID, Password, DBName;
+        public bool Connected;
+        private bool bLogErrors = true;
+        public event dlgError ExceptionRaisedEvent = null;
+
+        public bool LogErrors { get { return bLogErrors; } set { bLogErrors = value; } }        
+
+        public void RaiseException(string ErrorMessage, string sErrorDetails, string sSourceObject, string sSQL)
+        {
+            if (ExceptionRaisedEvent != null && bLogErrors)
+            {
+                ExceptionRaisedEvent(ErrorMessage, sErrorDetails, sSourceObject, sSQL);
+            }
+        }
+
+        public IDataAccessor GetNewInstanceOfMe(out clsResult Result)
+        {
+            clsData cGrossDB = null;
+            if (cRegistry != null)
+            {
+                cGrossDB = new clsData(cRegistry.sRegKey);
+            }
+            else
+            {
+                cGrossDB = new clsData("");
+            }
+
+            cGrossDB.UserID = UserID;
+            cGrossDB.Password = Password;
+            cGrossDB.ServerName = ServerName;
+            cGrossDB.DBName = DBName;
+            clsResult oResult = cGrossDB.GetConnected();
+            if (oResult.Result != enResult.Success)
+            {
+                cGrossDB = null;
+            }
+            Result = oResult;
+
+            return cGrossDB;
+        }
+
+        public clsData(string sRegistryKeyName)
+        {
+            if (sRegistryKeyName != "")
+            {
+                try
+                {
+                    cRegistry = new clsRegistry(sRegistryKeyName);
+                }
+                catch (Exception e)
+                {
+                    throw new Exception("Unable to access registry key: " + sRegistryKeyName, e);
+                }
+            }            
+
+            Connected = false;
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                pConnection.Close();
+                pConnection = null;
+                pAdapter = null;
+                cRegistry = null;
+                Connected = false;
+            }
+            catch
+            {
+            }
+        }
+
+        public clsResult BeginTransaction()
+        {
+            return Execute("BEGIN TRANSACTION");
+        }
+
+        public clsResult CommitTransaction()
+        {
+            return Execute("COMMIT TRANSACTION");
+        }
+
+        public clsResult RollbackTransaction()
+        {
+            return Execute("ROLLBACK TRANSACTION");
+        }
+
+        public string FixSQLString(string sValue)
+        {
+            sValue = sValue.Replace("''", "'");
+            return sValue.Replace("'", "''");
+        }
+
+        public bool ChangeDatabase(string sDBName)
+        {
+            string sQuotedName = (sDBName == null) ? "" : sDBName.Replace("]", "]]");
+            clsResult oRes = Execute("USE [" + sQuotedName + "]");
+            if (oRes.Result == enResult.Success)
+            {
+                DBName = sDBName;
+            }
+            return (oRes.Result == enResult.Success);
+        }
+              
+
+        private clsResult AttemptRetrievalOfData(string sSQL)
+        {
+            clsResult oResult = new clsResult();
+            DataSet oDS = new DataSet();
+            SqlDataAdapter pAdapter = new SqlDataAdapter(sSQL, pConnection);
+            pAdapter.Fill(oDS);
+            if (oDS.Tables[0].Rows.Count == 0)
+            {
+                //there is no record
+                oResult.RecordRetrieved = false;
+                oResult.ErrorMessage = "Record missing";
+            }
+            else
+            {
+                //record retrieved
+                oResult.RecordRetrieved = true;
+            }
+            
+            oResult.DataSet = oDS;
+            return oResult;
+        }
+
+        public clsResult GetData(string sSQL)
+        {
+            clsResult oResult = new clsResult();
+            oResult.Result = enResult.Success;
+            oResult.RecordRetrieved = false;
+
+            clsResult oRes = HandleUnexpectedConnectionTermination();
+            if (oRes.Result != enResult.Success)
+            {
+                return oRes;
+            }
+
+            if (pConnection.State == ConnectionState.Executing || pConnection.State == ConnectionState.Fetching)
+            {
+                clsResult oResult2;
+                using (IDataAccessor dKey = GetNewInstanceOfMe(out oResult2))
+                {
+                    //0 result means success
+                    if (oResult2.Result == enResult.Success)
+                    {
+                        return dKey.GetData(sSQL);
+                    }
+                }
+            }
+
+            try
+            {
+                return AttemptRetrievalOfData(sSQL);
+            }
+            catch (SqlException oE)
+            {
+                switch (oE.Number)
+                {
+                    //lock timeout
+                    case 1222:
+                        oResult.Result = enResult.LockTimeout;
+                        oResult.ErrorMessage = "Lock timeout exceeded";
+                        oResult.ErrorDetails = oE.ToString();
+                        oResult.RecordsAffected = 0;
+                        return oResult;
+                    //timeout expired
+                    case 121:
+                        oRes = HandleUnexpectedConnectionTermination();
+                        if (oRes.Result != enResult.Success)
+                        {
+                            return oRes;
+                        }
+                        else
+                        {
+                            return AttemptRetrievalOfData(sSQL);
+                        }
+                    case 233:
+                        clsResult oResC = GetConnected();
+                        if (oResC.Result != enResult.Success)
+                        {
+                            oResult.Result = enResult.SQLError;
+                            oResult.RecordsAffected = 0;
+                            oResult.RecordRetrieved = false;
+                            oResult.ErrorMessage = "A transport level error occurred, and a reconnection attempt was made. The attempt failed: " + oResC.ErrorMessage;
+                            oResult.ErrorDetails = oResC.ErrorDetails + " | " + oE.ToString();
+                            return oResult;
+                        }
+                        else
+                        {
+                            try
+                            {
+                                return AttemptRetrievalOfData(sSQL);
+                            }
+                            catch (Exception E)
+                            {
+                                oResult.Result = enResult.SQLError;
+                                oResult.ErrorMessage = "Re-execute after reconnection failed: " + E.Message;
+                                oResult.ErrorDetails = E.ToString();
+                                oResult.RecordsAffected = 0;
+                                return oResult;
+                            }
+                        }
+                    default:
+                        //SqlException
+                        oResult.Result = enResult.SQLError;
+                        oResult.RecordsAffected = 0;
+                        oResult.ErrorMessage = oE.Message;
+                        oResult.ErrorDetails = oE.ToString();
+                        RaiseException(oResult.ErrorMessage, oResult.ErrorDetails, "Execute", sSQL);
+                        return oResult;
+                }                
+            }
+            catch (Exception E)
+            {
+                oResult.Result = enResult.SQLError;
+                oResult.ErrorMessage = E.Message;
+                oResult.ErrorDetails = E.ToString();
+                RaiseException(oResult.ErrorMessage, oResult.ErrorDetails, "GetData", sSQL);
+                return oResult;
+            }
+        }
+
+        private clsResult DoSQLExecute(string sSQL)
+        {
+            clsResult oResult = new clsResult();
+            SqlCommand pSQLCommand = pConnection.CreateCommand();
+            pSQLCommand.CommandText = sSQL;
+            pSQLCommand.CommandTimeout = 60;
+            oResult.RecordsAffected = pSQLCommand.ExecuteNonQuery();
+            return oResult;
+        }
+
+        private clsResult HandleUnexpectedConnectionTermination()
+        {
+            clsResult oResult = new clsResult();
+            oResult.Result = enResult.Success;
+            if (pConnection.State == ConnectionState.Closed || pConnection.State == ConnectionState.Broken)
+            {
+                //Attempt a reconnect before we call it quits
+                GetConnected();
+                if (pConnection.State == ConnectionState.Closed || pConnection.State == ConnectionState.Broken)
+                {
+                    oResult.Result = enResult.SQLError;
+                    oResult.ErrorMessage = "The connection to the database server was unexpectedly interrupted";
+                    oResult.ErrorDetails = "State = " + pConnection.State.ToString();
+                    oResult.RecordsAffected = 0;
+                    return oResult;
+                }                
+            }
+            return oResult;
+        }
+
+        public clsResult Execute(string sSQL)
+        {
+            clsResult oResult = new clsResult();
+            oResult.Result = enResult.Success;
+            clsResult oRes = HandleUnexpectedConnectionTermination();
+            if (oRes.Result != enResult.Success)
+            {
+                return oRes;
+            }
+
+            if (pConnection.State == ConnectionState.Executing || pConnection.State == ConnectionState.Fetching)
+            {
+                clsResult oResult2;
+                using (IDataAccessor dKey = GetNewInstanceOfMe(out oResult2))
+                {
+                    //0 result means success
+                    if (oResult2.Result == enResult.Success)
+                    {
+                        return dKey.Execute(sSQL);
+                    }
+                }
+            }
+
+            try
+            {
+                return DoSQLExecute(sSQL);
+            }
+
+            catch (SqlException oE)
+            {
+                switch (oE.Number)
+                {
+                    case 1222:
+                        oResult.Result = enResult.LockTimeout;
+                        oResult.ErrorMessage = "Lock timeout exceeded";
+                        oResult.RecordsAffected = 0;
+                        return oResult;
+                    case 121:
+                        oRes = HandleUnexpectedConnectionTermination();
+                        if (oRes.Result != enResult.Success)
+                        {
+                            return oRes;
+                        }
+                        else
+                        {
+                            return DoSQLExecute(sSQL);
+                        }
+                    case 233:
+                        clsResult oResC = GetConnected();
+                        if (oResC.Result != enResult.Success)
+                        {
+                            oResult.Result = enResult.SQLError;
+                            oResult.RecordsAffected = 0;
+                            oResult.RecordRetrieved = false;
+                            oResult.ErrorMessage = "A transport level error occurred, and a reconnection attempt was made. The attempt failed: " + oResC.ErrorMessage;
+                            oResult.ErrorDetails = oResC.ErrorDetails + " | " + oE.ToString();
+                            return oResult;
+                        }
+                        else
+                        {
+                            try
+                            {
+                                return DoSQLExecute(sSQL);
+                            }
+                            catch (Exception E)
+                            {
+                                oResult.Result = enResult.SQLError;
+                                oResult.ErrorMessage = "Re-execute after reconnection failed: " + E.Message;
+                                oResult.ErrorDetails = E.ToString();
+                                oResult.RecordsAffected = 0;
+                                return oResult;
+                            }
+                        }
+                    default:
+                        //SqlException
+                        oResult.Result = enResult.SQLError;
+                        oResult.RecordsAffected = 0;
+                        oResult.ErrorMessage = oE.Message;
+                        oResult.ErrorDetails = oE.ToString();
+                        RaiseException(oE.Message, oE.ToString(), "Execute", sSQL);
+                        return oResult;
+                }                
+            }
+            catch (Exception E)
+            {
+                oResult.Result = enResult.SQLError;
+                oResult.ErrorMessage = E.Message;
+                oResult.ErrorDetails = E.ToString();
+                RaiseException(oResult.ErrorMessage, oResult.ErrorDetails, "GetData", sSQL);
+                return oResult;
+            }
+        }
+
+        public static string Encrypt(string sPassword)
+        {
+            string sValue = "";
+            char[] aryGarbledChars;
+            char cValue ;
+            string sGarbledTrans="";
+            
+            string sKey = "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ~!@#$%^&*()':.,<>/?=-+_`";                        
+            char[] aryKeyChars = sKey.ToCharArray();
+
+            Random r = new Random(30071986);
+            int m, n;
+            for (int i = 0; i < 100 + sPassword.Length; i++)
+            {
+                m = r.Next(aryKeyChars.Length);
+                n = r.Next(aryKeyChars.Length);
+                cValue = aryKeyChars[m];
+                aryKeyChars[m] = aryKeyChars[n];
+                aryKeyChars[n] = cValue;
+            }
+
+            foreach (char c in aryKeyChars)
+            {
+                sGarbledTrans += c.ToString();
+            }
+
+            aryGarbledChars = sGarbledTrans.ToCharArray();
+
+            foreach (char c in sPassword.ToCharArray())
+            {
+                n = r.Next(sGarbledTrans.Length - 10);
+                if (sGarbledTrans.IndexOf(c) != -1)
+                {
+                    m = sGarbledTrans.IndexOf(c) + n;
+                    if (m >= sGarbledTrans.Length)
+                    {
+                        m -= sGarbledTrans.Length;
+                    }
+                    cValue = aryGarbledChars[m];
+                }
+                else
+                {
+                    cValue = c;
+                }
+
+                sValue += cValue.ToString();
+            }
+
+            return sValue;
+        }
+
+        public clsResult GetRegistrySettings()
+        {
+            clsResult oResult = new clsResult();
+            if (cRegistry == null)
+            {
+                oResult.Result = enResult.NoRegistry;
+                return oResult;
+            }
+            cRegistry.GetRegData();
+            ServerName = cRegistry.sServerName;
+            UserID = cRegistry.sUserID;
+            DBName = cRegistry.sDBName;
+            Password = cRegistry.sPassword;
+            
+            oResult.Result = enResult.Success;
+            return oResult;
+        }
+
+        public clsResult GetConnected()
+        {
+            clsResult oResult = new clsResult();
+            if (string.IsNullOrEmpty(ServerName))
+            {
+                oResult = GetRegistrySettings();
+                if (oResult.Result != enResult.Success)
+                {
+                    return oResult;
+                }
+                oResult = new clsResult();
+            }
+
+            pConnection = new SqlConnection();
+            SqlConnectionStringBuilder scsb = new SqlConnectionStringBuilder();
+
+            try
+            {
+                //'/Check the current conn state. If it is open, then close
+                //'/it so we can reset the conn with new data.
+                if (pConnection.State == ConnectionState.Open)
+                {
+                    pConnection.Close();
+                }
+
+                //'/This sets up a connection string with all required info.
+                scsb.ConnectTimeout = 15;
+                scsb.DataSource = ServerName;
+                scsb.UserID = UserID;
+                scsb.Password = Password;
+                
+                if (DBName != null)
+                {
+                    scsb.InitialCatalog = DBName;
+                }
+                pConnection.ConnectionString = scsb.ConnectionString;
+                pConnection.Open();
+
+                if (pConnection.State == ConnectionState.Open)
+                {
+                    Connected = true;
+                    oResult.Result = enResult.Success;
+                    return oResult;
+                }
+                else
+                {
+                    //problem - not sure what          
+                    oResult.Result = enResult.Connection;
+                }
+                
+                return oResult;
+            }
+
+            catch (SqlException E)
+            {
+                oResult.ErrorMessage = E.Message;
+                oResult.Result = enResult.SQLError;
+                switch (E.Number)
+                {
+                    case 2:
+                    case 53:
+                        oResult.Result = enResult.Connection;
+                        return oResult;
+                    case 18456:
+                        oResult.Result = enResult.Password;
+                        return oResult;
+                    default:
+                        return oResult;
+                }                
+            }
+            
+            catch (Exception E)
+            {
+                RaiseException(E.Message, E.ToString(), "GetConnected", "");
+                oResult.ErrorMessage = E.Message;
+                oResult.Result = enResult.SQLError;                
+                return oResult;
+            }
+        }
+    }
+}
