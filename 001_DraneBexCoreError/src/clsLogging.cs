@@ -25,7 +25,7 @@ namespace DraneBex.Core.Error
 
 			IDataAccessor data = (IDataAccessor)cData.GetNewInstanceOfMe(out res);
 
-			if (res.Result != enResult.Successful)
+			if (res.Result != enResult.rSuccess)
 			{
 				LogEvent("clsLogging", "Unable to get new connection for logging object: " + res.Result.ToString() + ": " + res.ErrorMessage, res.ErrorDetails);
 				return;

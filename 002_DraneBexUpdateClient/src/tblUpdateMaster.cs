@@ -28,9 +28,9 @@ namespace DraneBex.UpdateClient
 
             tblUpdateMaster cUpdateMaster = new tblUpdateMaster();
 
-            // Only the exact SQLData type gets the unparenthesized TOP form; any other accessor,
+            // Only the exact clsData type gets the unparenthesized TOP form; any other accessor,
             // including a subclass, gets TOP (1).
-            if (cData.GetType() == typeof(SQLData))
+            if (cData.GetType() == typeof(clsData))
             {
                 strSQL = "SELECT TOP 1 [" + cUpdateMaster.Index.Name + "] " +
                     "FROM [" + cUpdateMaster.TableName + "] ORDER BY [" + cUpdateMaster.Index.Name + "] DESC";
@@ -45,7 +45,7 @@ namespace DraneBex.UpdateClient
             clsResult cResult = cData.GetData(strSQL);
 
             // Callers must check for -1 before using the result as an index.
-            if (cResult.Result != enResult.Success)
+            if (cResult.Result != enResult.rSuccess)
             {
                 return -1;
             }

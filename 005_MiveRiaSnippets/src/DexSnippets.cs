@@ -69,7 +69,7 @@ namespace MiveRia.Snippets
                 //# Connect to database
                 cCEData.DatabaseFileName = DBfolder + "\\DexSnippets.sdf";
                 clsResult Resutl = cCEData.GetConnected();
-                if (Resutl.Result != enResult.OK)
+                if (Resutl.Result != enResult.rSuccess)
                 {
                     throw new ApplicationException("Unable to connect to MiveRia Snippets database: " + Resutl.Result.ToString() + ": " + Resutl.ErrorMessage);
                 }

@@ -12,8 +12,11 @@ namespace Selbenix.Data
       rConnectServerNotFound = 1,
       rConnectPasswordIncorrect = 2,
       rStatementError = 3,
+      rNoRegistry = 4,
       rExceptionRaised = 5,
-      rLockTimeoutExceeded = 7
+      rNoRecord = 6,
+      rLockTimeoutExceeded = 7,
+      rInvalid = 8
     }
 
   public class clsResult

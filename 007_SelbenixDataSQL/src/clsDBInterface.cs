@@ -134,7 +134,7 @@ namespace Selbenix.Data.SQL
             cGrossDB.ServerName = ServerName;
             cGrossDB.DBName = DBName;
             clsResult oResult = cGrossDB.GetConnected();
-            if (oResult.Result != enResult.Success)
+            if (oResult.Result != enResult.rSuccess)
             {
                 cGrossDB = null;
             }
@@ -200,11 +200,11 @@ namespace Selbenix.Data.SQL
         {
             string sQuotedName = (sDBName == null) ? "" : sDBName.Replace("]", "]]");
             clsResult oRes = Execute("USE [" + sQuotedName + "]");
-            if (oRes.Result == enResult.Success)
+            if (oRes.Result == enResult.rSuccess)
             {
                 DBName = sDBName;
             }
-            return (oRes.Result == enResult.Success);
+            return (oRes.Result == enResult.rSuccess);
         }
               
 
@@ -233,11 +233,11 @@ namespace Selbenix.Data.SQL
         public clsResult GetData(string sSQL)
         {
             clsResult oResult = new clsResult();
-            oResult.Result = enResult.Success;
+            oResult.Result = enResult.rSuccess;
             oResult.RecordRetrieved = false;
 
             clsResult oRes = HandleUnexpectedConnectionTermination();
-            if (oRes.Result != enResult.Success)
+            if (oRes.Result != enResult.rSuccess)
             {
                 return oRes;
             }
@@ -248,7 +248,7 @@ namespace Selbenix.Data.SQL
                 using (IDataAccessor dKey = GetNewInstanceOfMe(out oResult2))
                 {
                     //0 result means success
-                    if (oResult2.Result == enResult.Success)
+                    if (oResult2.Result == enResult.rSuccess)
                     {
                         return dKey.GetData(sSQL);
                     }
@@ -265,7 +265,7 @@ namespace Selbenix.Data.SQL
                 {
                     //lock timeout
                     case 1222:
-                        oResult.Result = enResult.LockTimeout;
+                        oResult.Result = enResult.rLockTimeoutExceeded;
                         oResult.ErrorMessage = "Lock timeout exceeded";
                         oResult.ErrorDetails = oE.ToString();
                         oResult.RecordsAffected = 0;
@@ -273,7 +273,7 @@ namespace Selbenix.Data.SQL
                     //timeout expired
                     case 121:
                         oRes = HandleUnexpectedConnectionTermination();
-                        if (oRes.Result != enResult.Success)
+                        if (oRes.Result != enResult.rSuccess)
                         {
                             return oRes;
                         }
@@ -283,9 +283,9 @@ namespace Selbenix.Data.SQL
                         }
                     case 233:
                         clsResult oResC = GetConnected();
-                        if (oResC.Result != enResult.Success)
+                        if (oResC.Result != enResult.rSuccess)
                         {
-                            oResult.Result = enResult.SQLError;
+                            oResult.Result = enResult.rStatementError;
                             oResult.RecordsAffected = 0;
                             oResult.RecordRetrieved = false;
                             oResult.ErrorMessage = "A transport level error occurred, and a reconnection attempt was made. The attempt failed: " + oResC.ErrorMessage;
@@ -300,7 +300,7 @@ namespace Selbenix.Data.SQL
                             }
                             catch (Exception E)
                             {
-                                oResult.Result = enResult.SQLError;
+                                oResult.Result = enResult.rStatementError;
                                 oResult.ErrorMessage = "Re-execute after reconnection failed: " + E.Message;
                                 oResult.ErrorDetails = E.ToString();
                                 oResult.RecordsAffected = 0;
@@ -309,7 +309,7 @@ namespace Selbenix.Data.SQL
                         }
                     default:
                         //SqlException
-                        oResult.Result = enResult.SQLError;
+                        oResult.Result = enResult.rStatementError;
                         oResult.RecordsAffected = 0;
                         oResult.ErrorMessage = oE.Message;
                         oResult.ErrorDetails = oE.ToString();
@@ -319,7 +319,7 @@ namespace Selbenix.Data.SQL
             }
             catch (Exception E)
             {
-                oResult.Result = enResult.SQLError;
+                oResult.Result = enResult.rStatementError;
                 oResult.ErrorMessage = E.Message;
                 oResult.ErrorDetails = E.ToString();
                 RaiseException(oResult.ErrorMessage, oResult.ErrorDetails, "GetData", sSQL);
@@ -340,14 +340,14 @@ namespace Selbenix.Data.SQL
         private clsResult HandleUnexpectedConnectionTermination()
         {
             clsResult oResult = new clsResult();
-            oResult.Result = enResult.Success;
+            oResult.Result = enResult.rSuccess;
             if (pConnection.State == ConnectionState.Closed || pConnection.State == ConnectionState.Broken)
             {
                 //Attempt a reconnect before we call it quits
                 GetConnected();
                 if (pConnection.State == ConnectionState.Closed || pConnection.State == ConnectionState.Broken)
                 {
-                    oResult.Result = enResult.SQLError;
+                    oResult.Result = enResult.rStatementError;
                     oResult.ErrorMessage = "The connection to the database server was unexpectedly interrupted";
                     oResult.ErrorDetails = "State = " + pConnection.State.ToString();
                     oResult.RecordsAffected = 0;
@@ -360,9 +360,9 @@ namespace Selbenix.Data.SQL
         public clsResult Execute(string sSQL)
         {
             clsResult oResult = new clsResult();
-            oResult.Result = enResult.Success;
+            oResult.Result = enResult.rSuccess;
             clsResult oRes = HandleUnexpectedConnectionTermination();
-            if (oRes.Result != enResult.Success)
+            if (oRes.Result != enResult.rSuccess)
             {
                 return oRes;
             }
@@ -373,7 +373,7 @@ namespace Selbenix.Data.SQL
                 using (IDataAccessor dKey = GetNewInstanceOfMe(out oResult2))
                 {
                     //0 result means success
-                    if (oResult2.Result == enResult.Success)
+                    if (oResult2.Result == enResult.rSuccess)
                     {
                         return dKey.Execute(sSQL);
                     }
@@ -390,13 +390,13 @@ namespace Selbenix.Data.SQL
                 switch (oE.Number)
                 {
                     case 1222:
-                        oResult.Result = enResult.LockTimeout;
+                        oResult.Result = enResult.rLockTimeoutExceeded;
                         oResult.ErrorMessage = "Lock timeout exceeded";
                         oResult.RecordsAffected = 0;
                         return oResult;
                     case 121:
                         oRes = HandleUnexpectedConnectionTermination();
-                        if (oRes.Result != enResult.Success)
+                        if (oRes.Result != enResult.rSuccess)
                         {
                             return oRes;
                         }
@@ -406,9 +406,9 @@ namespace Selbenix.Data.SQL
                         }
                     case 233:
                         clsResult oResC = GetConnected();
-                        if (oResC.Result != enResult.Success)
+                        if (oResC.Result != enResult.rSuccess)
                         {
-                            oResult.Result = enResult.SQLError;
+                            oResult.Result = enResult.rStatementError;
                             oResult.RecordsAffected = 0;
                             oResult.RecordRetrieved = false;
                             oResult.ErrorMessage = "A transport level error occurred, and a reconnection attempt was made. The attempt failed: " + oResC.ErrorMessage;
@@ -423,7 +423,7 @@ namespace Selbenix.Data.SQL
                             }
                             catch (Exception E)
                             {
-                                oResult.Result = enResult.SQLError;
+                                oResult.Result = enResult.rStatementError;
                                 oResult.ErrorMessage = "Re-execute after reconnection failed: " + E.Message;
                                 oResult.ErrorDetails = E.ToString();
                                 oResult.RecordsAffected = 0;
@@ -432,7 +432,7 @@ namespace Selbenix.Data.SQL
                         }
                     default:
                         //SqlException
-                        oResult.Result = enResult.SQLError;
+                        oResult.Result = enResult.rStatementError;
                         oResult.RecordsAffected = 0;
                         oResult.ErrorMessage = oE.Message;
                         oResult.ErrorDetails = oE.ToString();
@@ -442,7 +442,7 @@ namespace Selbenix.Data.SQL
             }
             catch (Exception E)
             {
-                oResult.Result = enResult.SQLError;
+                oResult.Result = enResult.rStatementError;
                 oResult.ErrorMessage = E.Message;
                 oResult.ErrorDetails = E.ToString();
                 RaiseException(oResult.ErrorMessage, oResult.ErrorDetails, "GetData", sSQL);
@@ -506,7 +506,7 @@ namespace Selbenix.Data.SQL
             clsResult oResult = new clsResult();
             if (cRegistry == null)
             {
-                oResult.Result = enResult.NoRegistry;
+                oResult.Result = enResult.rNoRegistry;
                 return oResult;
             }
             cRegistry.GetRegData();
@@ -515,7 +515,7 @@ namespace Selbenix.Data.SQL
             DBName = cRegistry.sDBName;
             Password = cRegistry.sPassword;
             
-            oResult.Result = enResult.Success;
+            oResult.Result = enResult.rSuccess;
             return oResult;
         }
 
@@ -525,7 +525,7 @@ namespace Selbenix.Data.SQL
             if (string.IsNullOrEmpty(ServerName))
             {
                 oResult = GetRegistrySettings();
-                if (oResult.Result != enResult.Success)
+                if (oResult.Result != enResult.rSuccess)
                 {
                     return oResult;
                 }
@@ -560,13 +560,13 @@ namespace Selbenix.Data.SQL
                 if (pConnection.State == ConnectionState.Open)
                 {
                     Connected = true;
-                    oResult.Result = enResult.Success;
+                    oResult.Result = enResult.rSuccess;
                     return oResult;
                 }
                 else
                 {
                     //problem - not sure what          
-                    oResult.Result = enResult.Connection;
+                    oResult.Result = enResult.rConnectServerNotFound;
                 }
                 
                 return oResult;
@@ -575,15 +575,15 @@ namespace Selbenix.Data.SQL
             catch (SqlException E)
             {
                 oResult.ErrorMessage = E.Message;
-                oResult.Result = enResult.SQLError;
+                oResult.Result = enResult.rStatementError;
                 switch (E.Number)
                 {
                     case 2:
                     case 53:
-                        oResult.Result = enResult.Connection;
+                        oResult.Result = enResult.rConnectServerNotFound;
                         return oResult;
                     case 18456:
-                        oResult.Result = enResult.Password;
+                        oResult.Result = enResult.rConnectPasswordIncorrect;
                         return oResult;
                     default:
                         return oResult;
@@ -594,7 +594,7 @@ namespace Selbenix.Data.SQL
             {
                 RaiseException(E.Message, E.ToString(), "GetConnected", "");
                 oResult.ErrorMessage = E.Message;
-                oResult.Result = enResult.SQLError;                
+                oResult.Result = enResult.rStatementError;                
                 return oResult;
             }
         }

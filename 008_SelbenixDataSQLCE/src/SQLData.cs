@@ -42,7 +42,7 @@ namespace Selbenix.Data.SQLCE
             SQLData pCopy = new SQLData();
             pCopy.DatabaseFileName = this.DatabaseFileName;
             Result = pCopy.GetConnected();
-            if(Result.Result != enResult.Success)
+            if(Result.Result != enResult.rSuccess)
             {
                 pCopy = null;
             }
@@ -68,13 +68,13 @@ namespace Selbenix.Data.SQLCE
         public clsResult BeginTransaction()
         {
             clsResult pResult = new clsResult();
-            pResult.Result = enResult.Success;
+            pResult.Result = enResult.rSuccess;
             return pResult;
         }
         public clsResult CommitTransaction()
         {
             clsResult pResult = new clsResult();
-            pResult.Result = enResult.Success;
+            pResult.Result = enResult.rSuccess;
             return pResult;
         }
         public clsResult RollbackTransaction()
@@ -120,11 +120,11 @@ namespace Selbenix.Data.SQLCE
         public clsResult GetData(string sSQL)
         {
             clsResult pResult = new clsResult();
-            pResult.Result = enResult.Success;
+            pResult.Result = enResult.rSuccess;
             pResult.RecordRetrieved = false;
 
             clsResult pSubResult = HandleUnexpectedConnectionTermination();
-            if (pSubResult.Result != enResult.Success)
+            if (pSubResult.Result != enResult.rSuccess)
             {
                 return pSubResult;
             }
@@ -136,7 +136,7 @@ namespace Selbenix.Data.SQLCE
                 IDataAccessor pNewAccessor = null;
                 using (pNewAccessor = this.GetNewInstanceOfMe(out pSubResult))
                 {
-                    if (pSubResult.Result == enResult.Success)
+                    if (pSubResult.Result == enResult.rSuccess)
                     {
                         return pNewAccessor.GetData(sSQL);
                     }
@@ -154,7 +154,7 @@ namespace Selbenix.Data.SQLCE
                 if (sqlex.Number == 1222)
                 {
                     // lock request timeout
-                    pResult.Result = enResult.LockTimeoutExceeded;
+                    pResult.Result = enResult.rLockTimeoutExceeded;
                     pResult.ErrorMessage = "Lock timeout exceeded";
                     pResult.ErrorDetails = sqlex.ToString();
                     pResult.RecordsAffected = 0;
@@ -165,7 +165,7 @@ namespace Selbenix.Data.SQLCE
                     // try to reconnect to db, and re-execute query, the first 
                     // method will guarantee a connection if possible
                     pSubResult = HandleUnexpectedConnectionTermination();
-                    if (pSubResult.Result != enResult.Success)
+                    if (pSubResult.Result != enResult.rSuccess)
                     {
                         return pSubResult;
                     }
@@ -175,9 +175,9 @@ namespace Selbenix.Data.SQLCE
                 {
                     // connection timed out or was aborted
                     clsResult pConnectResult = GetConnected();
-                    if (pConnectResult.Result != enResult.Success)
+                    if (pConnectResult.Result != enResult.rSuccess)
                     {
-                        pResult.Result = enResult.GeneralFailure;
+                        pResult.Result = enResult.rExceptionRaised;
                         pResult.RecordsAffected = 0;
                         pResult.RecordRetrieved = false;
                         pResult.ErrorMessage = "A transport level error occurred, and a reconnection attempt was made. " +
@@ -193,7 +193,7 @@ namespace Selbenix.Data.SQLCE
                         }
                         catch (Exception ex)
                         {
-                            pResult.Result = enResult.GeneralFailure;
+                            pResult.Result = enResult.rExceptionRaised;
                             pResult.ErrorMessage = "Re-execute after reconnection failed: " + ex.Message;
                             pResult.ErrorDetails = ex.ToString();
                             pResult.RecordsAffected = 0;
@@ -202,7 +202,7 @@ namespace Selbenix.Data.SQLCE
                     }
 
                 }
-                pResult.Result = enResult.GeneralFailure;
+                pResult.Result = enResult.rExceptionRaised;
                 pResult.RecordsAffected = 0;
                 pResult.ErrorMessage = sqlex.Message;
                 pResult.ErrorDetails = sqlex.ToString();
@@ -211,7 +211,7 @@ namespace Selbenix.Data.SQLCE
             }
             catch (Exception ex)
             {
-                pResult.Result = enResult.GeneralFailure;
+                pResult.Result = enResult.rExceptionRaised;
                 pResult.ErrorMessage = ex.Message;
                 pResult.ErrorDetails = ex.ToString();
                 RaiseException(pResult.ErrorMessage, pResult.ErrorDetails, "GetData", sSQL);
@@ -234,14 +234,14 @@ namespace Selbenix.Data.SQLCE
         {
             // checks Open, and if needed reopens connection
             clsResult pResult = new clsResult();
-            pResult.Result = enResult.Success;		// until proven wrong
+            pResult.Result = enResult.rSuccess;		// until proven wrong
 
             if ((pConnection.State == ConnectionState.Closed) || pConnection.State == ConnectionState.Broken)
             {   // try to reconnect...
                 this.GetConnected();
                 if ((pConnection.State == ConnectionState.Closed) || pConnection.State == ConnectionState.Broken)
                 {
-                    pResult.Result = enResult.GeneralFailure;
+                    pResult.Result = enResult.rExceptionRaised;
                     pResult.ErrorMessage = "The connection to the database server was unexpectedly interrupted";
                     pResult.ErrorDetails = "State = " + pConnection.State.ToString();
                     pResult.RecordsAffected = 0;
@@ -254,10 +254,10 @@ namespace Selbenix.Data.SQLCE
         public clsResult Execute(string sSQL)
         {
             clsResult pResult = new clsResult();
-            pResult.Result = enResult.Success;
+            pResult.Result = enResult.rSuccess;
 
             clsResult pSubResult = HandleUnexpectedConnectionTermination();
-            if (pSubResult.Result != enResult.Success)
+            if (pSubResult.Result != enResult.rSuccess)
             {
                 return pSubResult;
             }
@@ -269,7 +269,7 @@ namespace Selbenix.Data.SQLCE
                 IDataAccessor pNewAccessor = null;
                 using (pNewAccessor = this.GetNewInstanceOfMe(out pSubResult))
                 {
-                    if (pSubResult.Result == enResult.Success)
+                    if (pSubResult.Result == enResult.rSuccess)
                     {
                         return pNewAccessor.Execute(sSQL);
                     }
@@ -289,7 +289,7 @@ namespace Selbenix.Data.SQLCE
                 if (sqlex.Number == 1222)
                 {
                     // lock request timeout
-                    pResult.Result = enResult.LockTimeoutExceeded;
+                    pResult.Result = enResult.rLockTimeoutExceeded;
                     pResult.ErrorMessage = "Lock timeout exceeded";
                     pResult.RecordsAffected = 0;
                     return pResult;
@@ -299,7 +299,7 @@ namespace Selbenix.Data.SQLCE
                     // try to reconnect to db, and re-execute query, the first 
                     // method will guarantee a connection if possible
                     pSubResult = HandleUnexpectedConnectionTermination();
-                    if (pSubResult.Result != enResult.Success)
+                    if (pSubResult.Result != enResult.rSuccess)
                     {
                         return pSubResult;
                     }
@@ -309,9 +309,9 @@ namespace Selbenix.Data.SQLCE
                 {
                     // connection timed out or was aborted
                     clsResult pConnectResult = GetConnected();
-                    if (pConnectResult.Result != enResult.Success)
+                    if (pConnectResult.Result != enResult.rSuccess)
                     {
-                        pResult.Result = enResult.GeneralFailure;
+                        pResult.Result = enResult.rExceptionRaised;
                         pResult.RecordsAffected = 0;
                         pResult.RecordRetrieved = false;
                         pResult.ErrorMessage = "A transport level error occurred, and a reconnection attempt was made. " +
@@ -327,7 +327,7 @@ namespace Selbenix.Data.SQLCE
                         }
                         catch (Exception ex)
                         {
-                            pResult.Result = enResult.GeneralFailure;
+                            pResult.Result = enResult.rExceptionRaised;
                             pResult.ErrorMessage = "Re-execute after reconnection failed: " + ex.Message;
                             pResult.ErrorDetails = ex.ToString();
                             pResult.RecordsAffected = 0;
@@ -336,7 +336,7 @@ namespace Selbenix.Data.SQLCE
                     }
 
                 }
-                pResult.Result = enResult.GeneralFailure;
+                pResult.Result = enResult.rExceptionRaised;
                 pResult.RecordsAffected = 0;
                 pResult.ErrorMessage = sqlex.Message;
                 pResult.ErrorDetails = sqlex.ToString();
@@ -345,7 +345,7 @@ namespace Selbenix.Data.SQLCE
             }
             catch (Exception ex)
             {
-                pResult.Result = enResult.GeneralFailure;
+                pResult.Result = enResult.rExceptionRaised;
                 pResult.ErrorMessage = ex.Message;
                 pResult.ErrorDetails = ex.ToString();
                 RaiseException(pResult.ErrorMessage, pResult.ErrorDetails, "GetData", sSQL);
@@ -423,19 +423,19 @@ namespace Selbenix.Data.SQLCE
                 if (System.IO.File.Exists(DatabaseFileName))
                 {
                     System.IO.File.Delete(DatabaseFileName);
-                    pResult.Result = enResult.Success;
+                    pResult.Result = enResult.rSuccess;
                     return pResult;
                 }
                 else
                 {
-                    pResult.Result = enResult.NoRecord;
+                    pResult.Result = enResult.rNoRecord;
                     pResult.ErrorMessage = "Database file does not exist";
                     return pResult;
                 }
             }
             catch (Exception ex)
             {
-                pResult.Result = enResult.GeneralFailure;
+                pResult.Result = enResult.rExceptionRaised;
                 pResult.ErrorMessage = ex.Message;
                 pResult.ErrorDetails = ex.ToString();
                 return pResult;
@@ -450,7 +450,7 @@ namespace Selbenix.Data.SQLCE
             clsResult pResult = new clsResult();
             if (DatabaseFileName == "")
             {
-                pResult.Result = enResult.Invalid;
+                pResult.Result = enResult.rInvalid;
                 pResult.ErrorMessage = "No Database File Name was specified. See .DatabaseFileName";
                 pResult.ErrorDetails = "A Database File Name is required for SQL CE Connections";
                 return pResult;
@@ -472,26 +472,26 @@ namespace Selbenix.Data.SQLCE
                 if (pConnection.State == ConnectionState.Open)
                 {
                     Connected = true;
-                    pResult.Result = enResult.Success;
+                    pResult.Result = enResult.rSuccess;
                     return pResult;
                 }
                 else
                 {
-                    pResult.Result = enResult.Invalid;
+                    pResult.Result = enResult.rInvalid;
                     return pResult;
                 }
             }
             catch (SqlCeException ex)
             {
                 pResult.ErrorMessage = ex.Message;
-                pResult.Result = enResult.GeneralFailure;
+                pResult.Result = enResult.rExceptionRaised;
                 return pResult;
             }
             catch (Exception e)
             {
                 RaiseException(e.Message, e.ToString(), "GetConnected", "");
                 pResult.ErrorMessage = e.Message;
-                pResult.Result = enResult.GeneralFailure;
+                pResult.Result = enResult.rExceptionRaised;
                 return pResult;
             }
         }

@@ -16,6 +16,10 @@ public class clsColumnBoolean : clsColumn
         Clear();
     }
 
+    public clsColumnBoolean(String pName) : this(pName, 0, false)
+    {
+    }
+
     public clsColumnBoolean(String pName, int pKeyNumber, Boolean pListColumn)
     {
         Name = pName;

@@ -16,6 +16,10 @@ public class clsColumnByte : clsColumn
         Clear();
     }
 
+    public clsColumnByte(String pName) : this(pName, 0, false)
+    {
+    }
+
     public clsColumnByte(String pName, int pKeyNumber, Boolean pListColumn)
     {
         Name = pName;

@@ -16,6 +16,10 @@ public class clsColumnDate : clsColumn
         Clear();
     }
 
+    public clsColumnDate(String pName) : this(pName, 0, false)
+    {
+    }
+
     public clsColumnDate(String pName, int pKeyNumber, Boolean pListColumn)
     {
         Name = pName;

@@ -16,6 +16,10 @@ public class clsColumnInt32 : clsColumn
         Clear();
     }
 
+    public clsColumnInt32(String pName) : this(pName, 0, false)
+    {
+    }
+
     public clsColumnInt32(String pName, int pKeyNumber, Boolean pListColumn)
     {
         Name = pName;

@@ -16,6 +16,10 @@ public class clsColumnInt64 : clsColumn
         Clear();
     }
 
+    public clsColumnInt64(String pName) : this(pName, 0, false)
+    {
+    }
+
     public clsColumnInt64(String pName, int pKeyNumber, Boolean pListColumn)
     {
         Name = pName;

@@ -17,6 +17,10 @@ public class clsColumnString : clsColumn
         Clear();
     }
 
+    public clsColumnString(String pName, int pLength) : this(pName, pLength, 0, false)
+    {
+    }
+
     public clsColumnString(String pName, int pLength, int pKeyNumber, Boolean pListColumn)
     {
         Name = pName;

@@ -17,6 +17,10 @@ public class clsColumnTime : clsColumn
         Clear();
     }
 
+    public clsColumnTime(String pName) : this(pName, 0, false)
+    {
+    }
+
     public clsColumnTime(String pName, int pKeyNumber, Boolean pListColumn)
     {
         Name = pName;

@@ -199,7 +199,7 @@ namespace Selbenix.Data.TableProcessor
             cData.LogErrors = false;
             if (Overwrite)
             {
-                if (cData.GetType() == typeof(SQL.SQLData))
+                if (cData.GetType() == typeof(SQL.clsData))
                 {
                     bool Success = SaveNewOrExisting(Record);
                     cData.LogErrors = true;
@@ -330,12 +330,12 @@ namespace Selbenix.Data.TableProcessor
             }
             else
             {
-                if (cResult.Result == enResult.rMalformedQueryString)
+                if (cResult.Result == enResult.rStatementError)
                 {
                     throw new TPSelectFailedException("Select from table " + Record.TableName + " failed. Malformed statement", SQLStr);
                 }
 
-                if (cResult.Result != enResult.rSucceed)
+                if (cResult.Result != enResult.rSuccess)
                 {
                     throw new TPSelectFailedException("Select from table " + Record.TableName + " failed: " + cResult.ErrorMessage, SQLStr);
                 }
@@ -350,7 +350,7 @@ namespace Selbenix.Data.TableProcessor
         {
             int ChunkSize = 10240;
    
-            if (cData.GetType() != typeof(SQL.SQLData))
+            if (cData.GetType() != typeof(SQL.clsData))
             {
                 try
                 {
@@ -371,7 +371,7 @@ namespace Selbenix.Data.TableProcessor
             }
             else
             {
-                SQL.SQLData cD = (SQL.SQLData)cData;
+                SQL.clsData cD = (SQL.clsData)cData;
                 byte[] DataChunk = new byte[0];
                 if (Pointer == null)
                 {
@@ -517,7 +517,7 @@ namespace Selbenix.Data.TableProcessor
                 if (nRecords > 100)
                 {
                     cRes = cData.Execute(SQLStr);
-                    if (cRes.Result != enResult.rSucceed)
+                    if (cRes.Result != enResult.rSuccess)
                     {
                         Error = true;
                     }
@@ -579,7 +579,7 @@ namespace Selbenix.Data.TableProcessor
             }
 
             cRes = cData.Execute(SQLStr);
-            if (cRes.Result != enResult.rSucceed)
+            if (cRes.Result != enResult.rSuccess)
             {
                 Error = true;
             }
@@ -627,7 +627,7 @@ namespace Selbenix.Data.TableProcessor
                 if (nRecords > 100)
                 {
                     cRes = cData.Execute(SQLStr);
-                    if (cRes.Result != enResult.rSucceed)
+                    if (cRes.Result != enResult.rSuccess)
                     {
                         Error = true;
                     }
@@ -653,7 +653,7 @@ namespace Selbenix.Data.TableProcessor
                 SQLStr += "\r\n";
             }
             cRes = cData.Execute(SQLStr);
-            if (cRes.Result != enResult.rSucceed)
+            if (cRes.Result != enResult.rSuccess)
             {
                 Error = true;
             }
@@ -766,7 +766,7 @@ namespace Selbenix.Data.TableProcessor
                 SQLStr += "END ";
             }
             cRes = cData.Execute(SQLStr);
-            if (cRes.Result != enResult.rSucceed)
+            if (cRes.Result != enResult.rSuccess)
             {
                 throw new TPUpdateFailedException("Update/Insert of table " + Record.TableName + " failed", SQLStr);
             }
@@ -824,7 +824,7 @@ namespace Selbenix.Data.TableProcessor
             SQLStr += WhereClause ;
 
             cRes = cData.Execute(SQLStr);
-            if (cRes.Result != enResult.rSucceed)
+            if (cRes.Result != enResult.rSuccess)
             {
                 throw new TPUpdateFailedException("Update of table " + Record.TableName + " failed", SQLStr);
             }
@@ -878,7 +878,7 @@ namespace Selbenix.Data.TableProcessor
             SQLValStr = SQLValStr.TrimEnd(',') + ") ";
             SQLStr += SQLValStr;
             cRes = cData.Execute(SQLStr);
-            if (cRes.Result != enResult.rSucceed)
+            if (cRes.Result != enResult.rSuccess)
             {
                 throw new TPInsertFailedException("Insert into table " + Record.TableName + " failed", SQLStr);
             }
@@ -927,7 +927,7 @@ namespace Selbenix.Data.TableProcessor
 
 
             clsResult cRes = cData.Execute(SQLStr);
-            if (cRes.Result != enResult.rSucceed)
+            if (cRes.Result != enResult.rSuccess)
             {
                 throw new Exception("SQL DELETE statement failed");
             }
@@ -963,7 +963,7 @@ namespace Selbenix.Data.TableProcessor
 
             clsResult cRes = cData.Execute(SQLStr);
 
-            if (cRes.Result != enResult.rSucceed)
+            if (cRes.Result != enResult.rSuccess)
             {
                 throw new Exception("SQL Statement failed");
             }
@@ -1029,12 +1029,12 @@ namespace Selbenix.Data.TableProcessor
             clsResult cLocalRes;
             cDataNew = cData.GetNewInstanceOfMe(out cLocalRes);
             cDataNew.Execute("SET LOCK_TIMEOUT 1000");
-            if (cLocalRes.Result != enResult.rSucceed)
+            if (cLocalRes.Result != enResult.rSuccess)
             {
                 return default(T);
             }
             cLocalRes = cDataNew.BeginTransaction();
-            if (cLocalRes.Result != enResult.rSucceed)
+            if (cLocalRes.Result != enResult.rSuccess)
             {
                 return default(T);
             }
@@ -1132,7 +1132,7 @@ namespace Selbenix.Data.TableProcessor
             }
             SQLStr = "SELECT MAX([" + Column.Name + "]) FROM [" + Record.TableName + "] " + Where;
             clsResult cRes = cData.GetData(SQLStr);
-            if (cRes.Result != enResult.rSucceed)
+            if (cRes.Result != enResult.rSuccess)
             {
                 
                     throw new ApplicationException("Select statement failed: " + cRes.ErrorMessage);
@@ -1203,7 +1203,7 @@ namespace Selbenix.Data.TableProcessor
             SQLStr = AssembleSQLQuery(WhereColumns, ReturnColumns, false, "");
 
             clsResult cRes = cData.GetData(SQLStr);
-            if (cRes.Result != enResult.rSucceed)
+            if (cRes.Result != enResult.rSuccess)
             {
                 return null;
             }
@@ -1256,7 +1256,7 @@ namespace Selbenix.Data.TableProcessor
 
                     Query = "SELECT COUNT(*) as NUMROWS FROM [" + tTableInfo.TableName + "]";
                     cRes = cData.GetData(Query);
-                    if (cRes.Result != enResult.rSucceed)
+                    if (cRes.Result != enResult.rSuccess)
                 {
                     throw new TableProcessorException(cRes.Result + ": " + cRes.ErrorMessage + ": " + cRes.ErrorDetails, Query);
                 }
@@ -1283,7 +1283,7 @@ namespace Selbenix.Data.TableProcessor
 
             Query = "SELECT COUNT(*) as NUMROWS FROM [" + tTableInfo.TableName + "] " + Where;
             cRes = cData.GetData(Query);
-            if (cRes.Result != enResult.rSucceed)
+            if (cRes.Result != enResult.rSuccess)
             {
                 throw new TableProcessorException(cRes.Result + ": " + cRes.ErrorMessage + ": " + cRes.ErrorDetails, Query);
             }
@@ -1448,15 +1448,15 @@ namespace Selbenix.Data.TableProcessor
 
 
             Result = cData.GetData(strQuery);
-            if (Result.Result == enResult.rMalformedQueryString)
+            if (Result.Result == enResult.rStatementError)
             {
                 throw new TableProcessorException("SQL Statement failed: " + Result.ErrorMessage, strQuery);
             }
-            if (Result.Result == enResult.rSQLError)
+            if (Result.Result == enResult.rStatementError)
             {
                 throw new TableProcessorException("SQL Statement failed: " + Result.ErrorMessage, strQuery);
             }
-            if (Result.Result == enResult.rUnknownError)
+            if (Result.Result == enResult.rExceptionRaised)
             {
                 throw new TableProcessorException(Result.ErrorMessage, strQuery);
             }
@@ -1465,7 +1465,7 @@ namespace Selbenix.Data.TableProcessor
             {
                 return RecList.ToArray();
             }
-            else if (Result.Result == enResult.rUnknownError)
+            else if (Result.Result == enResult.rExceptionRaised)
             {
                 return null;
             }
@@ -1522,15 +1522,15 @@ namespace Selbenix.Data.TableProcessor
             SQLStr = AssembleSQLQuery(Columns, colValues, bLock, AddSQL);
             
             clsResult Result = cData.GetData(SQLStr);
-            if (Result.Result == enResult.rMalformedQueryString)
+            if (Result.Result == enResult.rStatementError)
             {
                 throw new TableProcessorException("SQL Statement failed: " + Result.ErrorMessage, SQLStr);
             }
-            if (Result.Result == enResult.rSQLError)
+            if (Result.Result == enResult.rStatementError)
             {
                 throw new TableProcessorException("SQL Statement failed: " + Result.ErrorMessage, SQLStr);
             }    
-            if (Result.Result == enResult.rUnknownError)
+            if (Result.Result == enResult.rExceptionRaised)
             {
                 throw new TableProcessorException(Result.ErrorMessage, SQLStr);
             }  
@@ -1539,7 +1539,7 @@ namespace Selbenix.Data.TableProcessor
             {
                 return RecList.ToArray();
             }
-            else if (Result.Result == enResult.rUnknownError)
+            else if (Result.Result == enResult.rExceptionRaised)
             {
                 return null;
             }
@@ -1592,7 +1592,7 @@ namespace Selbenix.Data.TableProcessor
             
 
 
-            if (Res.Result == enResult.rSucceed)
+            if (Res.Result == enResult.rSuccess)
             {
                 if (!Res.RecordRetrieved)
                 {
@@ -1618,7 +1618,7 @@ namespace Selbenix.Data.TableProcessor
             {
                 string SQLStr = "DROP TABLE [" + TableInfo.TableName + "] ";
                 clsResult cRes = cData.Execute(SQLStr);
-                if (cRes.Result == enResult.rSucceed)
+                if (cRes.Result == enResult.rSuccess)
                 {
                     return true;
                 }
@@ -1712,7 +1712,7 @@ namespace Selbenix.Data.TableProcessor
 
                     if (j == 1)
                     {
-                        if (cData.GetType() == typeof(SQL.SQLData))
+                        if (cData.GetType() == typeof(SQL.clsData))
                         {
                             SQLStr += "CONSTRAINT [PK_" + TableInfo.TableName + "] PRIMARY KEY CLUSTERED (";
                         }
@@ -1744,7 +1744,7 @@ namespace Selbenix.Data.TableProcessor
             SQLStr += OtherKeys;
 
             cRes = cData.Execute(SQLStr);
-            if (cRes.Result != enResult.rSucceed)
+            if (cRes.Result != enResult.rSuccess)
             {
                 throw new ApplicationException("Unable to create table " + TableInfo.TableName + ": SQL Statement execution error: " + cRes.ErrorMessage);
             }
@@ -1791,13 +1791,13 @@ namespace Selbenix.Data.TableProcessor
             SQLString = SQLString + " " + sOrderBy;
             cRes = cData.GetData(SQLString);
 
-            if(cRes.Result == enResult.rSQLError)
+            if(cRes.Result == enResult.rStatementError)
             {
                 throw new TableProcessorException("SQL Statement error: " + cRes.ErrorMessage, SQLString);
             }
             try
             {
-                if (cRes.Result != enResult.rSucceed)
+                if (cRes.Result != enResult.rSuccess)
                 {
                     throw new TableProcessorException("SQL Statement error: " + cRes.ErrorMessage, SQLString);
                 }
