@@ -422,6 +422,7 @@ namespace MiveRia.PribeTor
                 {
                     cComponentClassList = this.AlignSpecialControls_Primary(cComponentClassList);
                 }
+                this.ExportScriptToFile(cComponentClassList);
             }
         }
 
@@ -433,8 +434,13 @@ namespace MiveRia.PribeTor
             {
                 return;
             }
-            foreach (tblComponent component in cUsedComponents)
+            using (StreamWriter cWriter = new StreamWriter(dlgSave.FileName))
             {
+                foreach (tblComponent component in cUsedComponents)
+                {
+                    cWriter.WriteLine(component.ObjectText);
+                    cWriter.WriteLine(component.ScriptText);
+                }
             }
 
         }

@@ -197,6 +197,14 @@ namespace MiveRia.PribeTor
            cPribeTor.iWindowWidth = 466;
           else if(this.rbWidthSmall.Checked)
            cPribeTor.iWindowWidth = 197;
+
+          string[] ComponentNames = new string[this.lisSelectedComponents.Items.Count];
+          this.lisSelectedComponents.Items.CopyTo(ComponentNames, 0);
+          bool bError;
+          string sErrorMessage;
+          cPribeTor.BuildWindow((colWindowType.enWinType)Enum.Parse(typeof(colWindowType.enWinType), this.cboWindowType.Text), ComponentNames, out bError, out sErrorMessage);
+          if (bError)
+           MessageBox.Show(sErrorMessage, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
     }
 }
