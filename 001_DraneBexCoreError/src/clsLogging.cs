@@ -39,6 +39,11 @@ namespace DraneBex.Core.Error
 			cData = Data;
 		}
 
+		public void LogEvent(String sEvent)
+		{
+			LogEvent(AppDomain.CurrentDomain.FriendlyName, sEvent);
+		}
+
 		public void LogEvent(String sSubsystem, String sEvent)
 		{
 			LogEvent(sSubsystem, sEvent, "");

@@ -9,6 +9,10 @@ namespace MiveRia {
         public static extern IntPtr GetDesktopWindow();
         #endregion
 
+        public SuperIntellisenseForm() {
+            InitializeComponent();
+        }
+
         public delegate void WndProcEvent(ref Message m, out bool bCancel);
         public event WndProcEvent ProcessMessage;
 
