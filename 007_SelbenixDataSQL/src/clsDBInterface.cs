@@ -578,6 +578,8 @@ namespace Selbenix.Data.SQL
                 oResult.Result = enResult.rStatementError;
                 switch (E.Number)
                 {
+                    // Managed network layers report a refused connection with no server error number.
+                    case 0:
                     case 2:
                     case 53:
                         oResult.Result = enResult.rConnectServerNotFound;
