@@ -40,6 +40,7 @@ namespace MiveRia {
         internal ListBox lisNames;
         private GlobalHotKey cHotKey;
         private string sKeyBuffer = "";
+        private int iSpaceRetries;
 
         public MiveRia(string[] sParams) {
             InitializeComponent();
@@ -90,7 +91,7 @@ namespace MiveRia {
         private void cmdRefresh_Click(object sender, EventArgs e) {
             cmdRefresh.Enabled = false;
             lblStatus.Text = "Loading resources...";
-            ThreadPool.QueueUserWorkItem(o => {
+            new Thread(() => {
                 string sError = null;
                 bool bLoaded = false;
                 try {
@@ -105,7 +106,7 @@ namespace MiveRia {
                         MessageBox.Show(sError ?? "No Dexterity or Dynamics GP client was found.", "MiveRia Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                 }));
-            });
+            }) { IsBackground = true }.Start();
         }
 
         private void cmdCreateGPForm_Click(object sender, EventArgs e) {
@@ -173,6 +174,12 @@ namespace MiveRia {
         /// caret asks for, such as the tables after "table ".
         /// </summary>
         public void ProcessLastKeyPressIfItsASpace() {
+            // The caret text can be read before the background insertion lands; then read it again.
+            if (!sKeyBuffer.EndsWith(" ") && iSpaceRetries++ < 20) {
+                LastKeyWasASpace = true;
+                cInterop.GetCharsBeforeCaret();
+                return;
+            }
             string[] sWords = sKeyBuffer.TrimEnd().Split(' ', '\t', '\r', '\n', '(');
             ParamHandler h = cInterop.cParamHandler;
             List<string> cNames = new List<string>();
@@ -223,6 +230,7 @@ namespace MiveRia {
             if (bSpace) {
                 sText += " ";
                 LastKeyWasASpace = true;
+                iSpaceRetries = 0;
             }
             iForceSelectionStart = 0;
             iForceSelectionLength = 0;

@@ -204,7 +204,9 @@ namespace Dynamics
         {
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, string> v in cValues) sb.Append(v.Key + "=" + v.Value + "\n");
-            File.WriteAllText(sFile, sb + "[script]\n" + Script.Replace("\r", "\n"));
+            // Written aside and renamed over the file, so a reader never sees half of it.
+            File.WriteAllText(sFile + ".new", sb + "[script]\n" + Script.Replace("\r", "\n"));
+            File.Replace(sFile + ".new", sFile, null);
         }
 
         public bool Dexterity { get { return Get("product") == "Dexterity"; } }

@@ -1,7 +1,7 @@
 /* Stand-in for the user32.dll calls MiveRia makes (built as libuser32.so, which Mono loads for
  * DllImport("user32.dll")). Windows come from the USER32_STANDIN environment variable:
  * "handle,parent,title;handle,parent,title;..." - the first is the foreground window. Hotkeys are
- * accepted; no window manager sends WM_HOTKEY here. */
+ * accepted; no window manager sends WM_HOTKEY here. The table is read again on every call. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -9,7 +9,7 @@
 #define MAX_WINDOWS 64
 struct window { long handle, parent; char title[256]; };
 static struct window windows[MAX_WINDOWS];
-static int count = -1;
+static int count;
 
 static void load(void)
 {
@@ -29,7 +29,7 @@ static void load(void)
 
 static int find(long handle)
 {
-    if (count < 0) load();
+    load();
     for (int i = 0; i < count; i++)
         if (windows[i].handle == handle) return i;
     return -1;
@@ -41,7 +41,7 @@ void *GetDesktopWindow(void) { return 0; }
 
 void *GetForegroundWindow(void)
 {
-    if (count < 0) load();
+    load();
     return count > 0 ? (void *)windows[0].handle : 0;
 }
 

@@ -14,6 +14,9 @@ namespace MiveRia.Tests
     {
         static Form host;
         static readonly Queue<Func<Form, bool>> answers = new Queue<Func<Form, bool>>();
+        static readonly AutoResetEvent done = new AutoResetEvent(false);
+        static Action pending;
+        static Exception error;
 
         static void Start()
         {
@@ -23,9 +26,24 @@ namespace MiveRia.Tests
             {
                 Form form = new Form { ShowInTaskbar = false };
                 form.Load += (s, e) => { host = form; ready.Set(); };
-                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-                timer.Tick += (s, e) => Answer();
+                // Actions run from the timer rather than through Invoke: under Mono, BeginInvoke
+                // on a form created inside an Invoke never runs.
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 20 };
+                timer.Tick += (s, e) =>
+                {
+                    Action action = Interlocked.Exchange(ref pending, null);
+                    if (action != null)
+                    {
+                        try { action(); }
+                        catch (Exception x) { error = x; }
+                        done.Set();
+                    }
+                };
                 timer.Start();
+                // A second timer, since a timer does not tick again while its own tick runs a dialog.
+                System.Windows.Forms.Timer answerTimer = new System.Windows.Forms.Timer { Interval = 100 };
+                answerTimer.Tick += (s, e) => Answer();
+                answerTimer.Start();
                 Application.Run(form);
             });
             t.IsBackground = true;
@@ -36,15 +54,15 @@ namespace MiveRia.Tests
 
         public static void Run(Action action)
         {
-            lock (answers) { Start(); }
-            Exception error = null;
-            host.Invoke((MethodInvoker)(() =>
+            lock (done)
             {
-                try { action(); }
-                catch (Exception e) { error = e; }
-            }));
-            lock (answers) { answers.Clear(); }
-            if (error != null) throw new Exception("UI action failed", error);
+                lock (answers) { Start(); }
+                error = null;
+                pending = action;
+                done.WaitOne();
+                lock (answers) { answers.Clear(); }
+                if (error != null) throw new Exception("UI action failed", error);
+            }
         }
 
         /// <summary>The next modal form that opens is handed to this answer.</summary>
@@ -62,7 +80,7 @@ namespace MiveRia.Tests
         {
             foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
             {
-                if (!f.Modal || !f.Visible) continue;
+                if (!f.Modal || !f.Visible || f.InvokeRequired) continue;
                 Func<Form, bool> answer;
                 lock (answers)
                 {

@@ -1978,6 +1978,7 @@ namespace MiveRia.Dex
             cParamHandler.FunctionNameList = new List<string>();
             cParamHandler.ProcNameList = new List<string>();
             cParamHandler.ReportNameList = new List<string>();
+            cParamHandler.ConstantNameList = new List<string>();
             // The fixed keyword lists are rebuilt here too, so every refresh ends with the same
             // internal names.
             InternalFunctionNames = GetInternalFunctionNames();
