@@ -144,7 +144,7 @@ namespace MiveRia.Tests
                 Ui.Find<Button>(editor, "cmdAddLine").PerformClick();
                 Assert.Equal(1, Ui.Find<ListView>(editor, "lisSubComponents").Items.Count);
 
-                ((ToolStrip)Ui.Find<ToolStrip>(editor, "toolStrip1")).Items["cmdSave"].PerformClick();
+                Ui.Find<ToolStrip>(editor, "toolStrip1").Items["cmdSave"].PerformClick();
                 Assert.Equal("", name.Text);
                 Assert.True(p.SubComponentExists("SUPER", "SUB1"));
 
@@ -163,7 +163,7 @@ namespace MiveRia.Tests
 
                 // Delete, confirmed.
                 Ui.ThenClick("Yes");
-                ((ToolStrip)Ui.Find<ToolStrip>(editor, "toolStrip1")).Items["cmdDelete"].PerformClick();
+                Ui.Find<ToolStrip>(editor, "toolStrip1").Items["cmdDelete"].PerformClick();
                 editor.Close();
             });
             Assert.False(p.ComponentExists("SUPER"));
