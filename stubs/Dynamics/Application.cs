@@ -78,9 +78,11 @@ namespace Dynamics
             {
                 RunFieldStatements(s, Code, field + " of window " + editor + " of form " + editor);
             }
+            // A call written in both branches of an if runs once, as the client runs one branch.
+            HashSet<string> run = new HashSet<string>();
             foreach (Match call in Regex.Matches(Code, @"OLE_RunMethod\(""(\w+)"",\s*(\w+)"))
             {
-                RunMethod(s, Code, call, editorInScript);
+                if (run.Add(call.Value)) RunMethod(s, Code, call, editorInScript);
             }
             s.Save();
             return 0;

@@ -60,8 +60,9 @@ namespace SqlServerStandIn
             sql = Regex.Replace(sql, @"\s*\bWITH\s*\(\s*(NOLOCK|XLOCK)\s*\)\s*", " ", I);
             sql = Regex.Replace(sql, @"\bfrom sysobjects\b", "FROM (SELECT name AS Name, 'U' AS xtype FROM sqlite_master WHERE type = 'table')", I);
             sql = Regex.Replace(sql, @"PRIMARY KEY CLUSTERED", "PRIMARY KEY", I);
+            // A size joins its type, as SQLite reads the declared type only so, and (max) is dropped.
             if (sql.StartsWith("CREATE TABLE", StringComparison.OrdinalIgnoreCase))
-                sql = Regex.Replace(sql, @"\[(bit|smallint|int|bigint|datetime|numeric|image|nvarchar)\]", "$1", I);
+                sql = Regex.Replace(sql, @"\[(bit|smallint|int|bigint|datetime|numeric|image|nvarchar)\]( (?=\(\d)| \(max\))?", "$1", I);
             // Over a sub-query the pointer was already taken inside it.
             int sub = sql.IndexOf(" FROM (", StringComparison.OrdinalIgnoreCase);
             if (sub > 0) sql = Regex.Replace(sql.Substring(0, sub), @"TEXTPTR\((\[[^\]]+\])\) as \[[^\]]+\]", "$1", I) + sql.Substring(sub);

@@ -313,7 +313,7 @@ namespace SqlServerStandIn
             {
                 case SqlDialect.Kind.Use: OpenDatabase(s.Sql); return 0;
                 case SqlDialect.Kind.LockTimeout: iLockTimeout = int.Parse(s.Sql); return 0;
-                case SqlDialect.Kind.Begin: cTransaction = cDb.BeginTransaction(); return 0;
+                case SqlDialect.Kind.Begin: cDb.DefaultTimeout = LockWait(); cTransaction = cDb.BeginTransaction(); return 0;
                 case SqlDialect.Kind.Commit: if (cTransaction != null) cTransaction.Commit(); cTransaction = null; return 0;
                 case SqlDialect.Kind.Rollback: if (cTransaction != null) cTransaction.Rollback(); cTransaction = null; return 0;
                 case SqlDialect.Kind.WriteText: case SqlDialect.Kind.UpdateText: return WriteText(s, parameters);
@@ -344,10 +344,15 @@ namespace SqlServerStandIn
         private SqliteCommand Command(string sql, List<SqliteParameter> parameters)
         {
             SqliteCommand c = new SqliteCommand(sql, cDb, cTransaction);
-            // SQLite retries a locked table for the command's timeout, in whole seconds.
-            c.CommandTimeout = iLockTimeout < 0 ? 60 : Math.Max(1, (iLockTimeout + 999) / 1000);
+            c.CommandTimeout = LockWait();
             foreach (SqliteParameter p in parameters) if (sql.Contains(p.ParameterName)) c.Parameters.Add(new SqliteParameter(p.ParameterName, p.Value));
             return c;
+        }
+
+        /// <summary>SQLite retries a locked table for a command's timeout, in whole seconds.</summary>
+        private int LockWait()
+        {
+            return iLockTimeout < 0 ? 60 : Math.Max(1, (iLockTimeout + 999) / 1000);
         }
 
         private long NonQuery(string sql, List<SqliteParameter> parameters)

@@ -19,7 +19,7 @@ namespace System.Data.SqlServerCe
     {
         static readonly Regex Hint = new Regex(@"\s*\bWITH\s*\(\s*(NOLOCK|XLOCK)\s*\)\s*", RegexOptions.IgnoreCase);
         static readonly Regex Top = new Regex(@"^\s*SELECT\s+TOP\s*\(\s*(\d+)\s*\)", RegexOptions.IgnoreCase);
-        static readonly Regex BracketType = new Regex(@"\[(bit|smallint|int|bigint|datetime|numeric|image|nvarchar)\]", RegexOptions.IgnoreCase);
+        static readonly Regex BracketType = new Regex(@"\[(bit|smallint|int|bigint|datetime|numeric|image|nvarchar)\]( (?=\())?", RegexOptions.IgnoreCase);
 
         public static string Translate(string sql)
         {
@@ -27,6 +27,7 @@ namespace System.Data.SqlServerCe
             sql = Regex.Replace(sql, @"INFORMATION_SCHEMA\.TABLES", "(SELECT name AS TABLE_NAME FROM sqlite_master WHERE type = 'table')", RegexOptions.IgnoreCase);
             if (sql.TrimStart().StartsWith("CREATE TABLE", StringComparison.OrdinalIgnoreCase))
             {
+                // A size joins its type, as SQLite reads the declared type only so.
                 sql = BracketType.Replace(sql, "$1");
             }
             Match m = Top.Match(sql);

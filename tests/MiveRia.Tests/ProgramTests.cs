@@ -190,6 +190,23 @@ namespace MiveRia.Tests
         }
 
         [Fact]
+        public void HotKeyReadsTheScriptLocalsOnceAndLogsNoError()
+        {
+            // Text that arrived twice would run its last line into its first and add a name.
+            Client("Dexterity", "x;\nlocal integer iCount;\nlocal string sName");
+            Refresh();
+            Thread.Sleep(300);
+            window.cInterop.LocalNames.Clear();
+            PressHotKey();
+            WaitFor(() => window.cInterop.LocalNames.Contains("iCount"));
+            Thread.Sleep(300);
+            Assert.Equal(new[] { "iCount" }, window.cInterop.LocalNames);
+            clsData cData = new clsData("MiveRia");
+            cData.GetConnected();
+            Assert.DoesNotContain(new clsTableProcessor<clsErrorLog>(cData).GetList(), r => r.Error.Value.Contains("ScriptSourceExtractCompleted"));
+        }
+
+        [Fact]
         public void ASpaceAfterTableListsTheTables()
         {
             Client("Dexterity", "get tab");

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Linq;
 using DraneBex.Core.Error;
 using DraneBex.UpdateClient;
@@ -40,6 +41,30 @@ namespace MiveRia.Tests
 
                 Assert.Equal(new[] { "B", "C" }, tp.FindByPopulatedCols_Range(new tblWidget(), 2, 3).Select(w => w.WidgetID.Value));
                 Assert.Equal(new[] { "A", "B", "C", "D" }, tp.GetList("ORDER BY [Widget ID]").Select(w => w.WidgetID.Value));
+
+                // A string of Length 0 is an [nvarchar] (max) column.
+                Assert.True(new clsTableProcessor<tblMemo>(cData).CreateTable());
+            }
+        }
+
+        [Fact]
+        public void MoneyKeepsItsDecimalsOnBothAccessors()
+        {
+            using (clsData cData = SqlServer.Connect("money"))
+            using (TempCeDatabase db = new TempCeDatabase())
+            {
+                foreach (IDataAccessor data in new IDataAccessor[] { cData, db.Data })
+                {
+                    clsTableProcessor<tblWidget>.EnsureTableExists(data);
+                    clsTableProcessor<tblWidget> tp = new clsTableProcessor<tblWidget>(data);
+                    foreach (decimal price in new[] { 1m, 1.25m, 3.5m })
+                    {
+                        tblWidget w = tblWidget.Make(price.ToString(), 1, "");
+                        w.Price.Value = price;
+                        tp.Save(w);
+                    }
+                    Assert.Equal(new[] { 1m, 1.25m, 3.5m }, tp.FindByPopulatedCols(new tblWidget(), "ORDER BY [Widget ID]").Select(w => w.Price.Value));
+                }
             }
         }
 
@@ -62,6 +87,10 @@ namespace MiveRia.Tests
                 otherData.Execute("SET LOCK_TIMEOUT 500");
                 Assert.Equal(enResult.rLockTimeoutExceeded, otherData.Execute("UPDATE [TST_Widget_MSTR] SET [Note] = 'blocked'").Result);
                 clsTableProcessor<tblWidget> other = new clsTableProcessor<tblWidget>(otherData);
+                // Its own lock attempt gives up after the 1 second lock timeout.
+                Stopwatch wait = Stopwatch.StartNew();
+                Assert.Null(other.FindAndLockRecord(key));
+                Assert.InRange(wait.Elapsed.TotalSeconds, 0.5, 5);
                 locked.Note.Value = "after";
                 Assert.True(tp.Save(locked));
                 Assert.False(tp.RecordLocked);

@@ -36,6 +36,14 @@ namespace MiveRia.Tests
         }
     }
 
+    /// <summary>A record with a string of no set length.</summary>
+    public class tblMemo : iTableRecord
+    {
+        public string TableName { get { return "TST_Memo_MSTR"; } }
+        public clsColumnString MemoID = new clsColumnString("Memo ID", 20, 1, true);
+        public clsColumnString Text = new clsColumnString("Text", 0, 0, false);
+    }
+
     /// <summary>A fresh SQL CE database file in its own temporary folder.</summary>
     public sealed class TempCeDatabase : IDisposable
     {
