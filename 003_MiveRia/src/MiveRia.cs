@@ -41,6 +41,7 @@ namespace MiveRia {
         private GlobalHotKey cHotKey;
         private string sKeyBuffer = "";
         private int iSpaceRetries;
+        private volatile bool bHotKeyPressed;      // Only the Alt+I read opens the pop-up
 
         public MiveRia(string[] sParams) {
             InitializeComponent();
@@ -82,6 +83,7 @@ namespace MiveRia {
 
         protected override void WndProc(ref Message m) {
             if (m.Msg == NativeMethods.WM_HOTKEY && cHotKey != null && (int)m.WParam == cHotKey.HotKeyID) {
+                bHotKeyPressed = true;
                 cInterop.GetCharsBeforeCaret();
                 cInterop.RefreshScriptSourceFromDex();
             }
@@ -153,6 +155,11 @@ namespace MiveRia {
             }
             string sPrefix = sBuffer.Substring(i);
             sCurrentObjectName = sPrefix;
+            // The read that follows an insertion only updates the buffer; a choice closed the pop-up.
+            if (!bHotKeyPressed) {
+                return;
+            }
+            bHotKeyPressed = false;
 
             List<string> cNames = new List<string>();
             if (sPrefix != "") {

@@ -356,8 +356,9 @@ namespace MiveRia.PribeTor
                 {
                     cComponent.SetProperty("BackColor", "System - Button Face");
                     cComponent.SetProperty("PositionTop", System.Convert.ToString(this.iWindowHeight - 24));
-                    // Help takes a 24 pixel slot without setting its own left, so any note after
-                    // it moves one slot further left.
+                    // Help takes the next 24 pixel slot, so any note after it moves one slot
+                    // further left.
+                    cComponent.SetProperty("PositionLeft", System.Convert.ToString(iWindowWidth - 24 - iExtraLeft));
                     iExtraLeft = iExtraLeft + 24;
                 }
                 else if (cComponent.ObjectType.Value == colObjectType.enObjectType.HiddenField)
@@ -440,6 +441,11 @@ namespace MiveRia.PribeTor
                 {
                     cWriter.WriteLine(component.ObjectText);
                     cWriter.WriteLine(component.ScriptText);
+                    foreach (tblSubComponent cSubComponent in component.SubComponents)
+                    {
+                        cWriter.WriteLine(cSubComponent.ObjectText);
+                        cWriter.WriteLine(cSubComponent.ScriptText);
+                    }
                 }
             }
 

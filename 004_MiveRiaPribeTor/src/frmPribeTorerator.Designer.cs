@@ -383,6 +383,7 @@ namespace MiveRia.PribeTor
           this.cmdExit.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
           this.cmdExit.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
           this.cmdExit.UseVisualStyleBackColor = true;
+          this.cmdExit.Click += new System.EventHandler(this.cmdExit_Click);
           // 
           // toolStrip1
           // 

@@ -214,8 +214,8 @@ public abstract class clsColumn
             tempColumn = this as clsColumnString;
             // Text longer than Length is cut to Length characters before quotes are doubled, so
             // the result can exceed Length. Example: Length 3 and "O'Neil" gives "O'N", then
-            // "O''N".
-            if (tempColumn.Value.Length > tempColumn.Length)
+            // "O''N". Length 0 means no limit, as in CreateTable's [nvarchar] (max).
+            if (tempColumn.Length > 0 && tempColumn.Value.Length > tempColumn.Length)
             {
                    sValue = tempColumn.Value.Substring(0, tempColumn.Length);
             }

@@ -1200,7 +1200,7 @@ namespace Selbenix.Data.TableProcessor
         {
             string SQLStr;
 
-            SQLStr = AssembleSQLQuery(WhereColumns, ReturnColumns, false, "");
+            SQLStr = AssembleSQLQuery(WhereColumns, ReturnColumns, false, AddSQL);
 
             clsResult cRes = cData.GetData(SQLStr);
             if (cRes.Result != enResult.rSuccess)

@@ -205,9 +205,21 @@ namespace MiveRia.Tests
             Add(p, "PRINT", colObjectType.enObjectType.WindowPrint, "Print PositionLeft=\"\" PositionTop=\"\" TabStop=\"\" BackColor=\"\"");
             Add(p, "LINE", colObjectType.enObjectType.ToolbarLine, "Line PositionLeft=\"\" PositionTop=\"\" SizeWidth=\"\"");
             Add(p, "NOTE", colObjectType.enObjectType.WindowNote, "Note PositionLeft=\"\" PositionTop=\"\" BackColor=\"\"");
+            Add(p, "HELP", colObjectType.enObjectType.WindowHelp, "Help PositionLeft=\"7\" PositionTop=\"\" BackColor=\"\"");
             Add(p, "HIDDEN", colObjectType.enObjectType.HiddenField, "Hidden BackColor=\"\" PositionLeft=\"\" PositionTop=\"\"", colWindowType.enWinType.MasterfileWindows);
 
-            string[] lines = BuildWindow("MasterfileWindows", "rbHeightSmall", "rbWidthLarge", "SAVE", "CLEAR", "PRINT", "LINE", "NOTE", "HIDDEN");
+            tblComponent group = new tblComponent();
+            group.ComponentName.Value = "GROUP";
+            group.ObjectType.Value = colObjectType.enObjectType.SuperComponent;
+            group.WindowType.Value = colWindowType.enWinType.AllWindowTypes;
+            tblSubComponent sub = new tblSubComponent();
+            sub.ComponentName.Value = "GROUP";
+            sub.SubComponentID.Value = "NOTE1";
+            sub.ObjectText = "Note1 object";
+            sub.ScriptText = "{NOTE1}";
+            p.SaveComponent(group, new List<tblSubComponent> { sub });
+
+            string[] lines = BuildWindow("MasterfileWindows", "rbHeightSmall", "rbWidthLarge", "SAVE", "CLEAR", "PRINT", "LINE", "HELP", "NOTE", "HIDDEN", "GROUP");
 
             Assert.Equal(new[]
             {
@@ -215,8 +227,10 @@ namespace MiveRia.Tests
                 "Button PositionLeft=\"62\" PositionTop=\"0\" SizeWidth=\"80\" SizeHeight=\"24\" Appearance=\"3D Highlight\" BackColor=\"System - Toolbar\"", "{CLEAR}",
                 "Print PositionLeft=\"697\" PositionTop=\"0\" TabStop=\"false\" BackColor=\"System - Toolbar\"", "{PRINT}",
                 "Line PositionLeft=\"0\" PositionTop=\"24\" SizeWidth=\"722\"", "{LINE}",
-                "Note PositionLeft=\"698\" PositionTop=\"266\" BackColor=\"System - Button Face\"", "{NOTE}",
+                "Help PositionLeft=\"698\" PositionTop=\"266\" BackColor=\"System - Button Face\"", "{HELP}",
+                "Note PositionLeft=\"674\" PositionTop=\"266\" BackColor=\"System - Button Face\"", "{NOTE}",
                 "Hidden BackColor=\"Light Yellow\" PositionLeft=\"4\" PositionTop=\"299\"", "{HIDDEN}",
+                "", "", "Note1 object", "{NOTE1}",
                 "Separator PositionLeft=\"60\"", "{SEPARATOR}",
                 "Separator PositionLeft=\"142\"", "{SEPARATOR}",
             }, lines);

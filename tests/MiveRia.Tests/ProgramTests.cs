@@ -183,9 +183,8 @@ namespace MiveRia.Tests
             WaitFor(() => ClientScript().EndsWith("get table Customer_Maintenance"));
             Assert.Equal(ClientScript().Length + 1, int.Parse(ClientValue("caret")));
 
-            // After the insertion the caret text is read again, and Escape closes that pop-up.
-            WaitFor(() => PopupNames().Contains("Customer_Maintenance of form Customer_Maintenance"));
-            Ui.Run(() => typeof(MiveRia).GetMethod("lisNames_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, new object[] { window.lisNames, new KeyEventArgs(Keys.Escape) }));
+            // The caret text read after the insertion leaves the pop-up closed.
+            Thread.Sleep(500);
             Assert.Empty(PopupNames());
         }
 

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Data;
+using System.Linq;
 using Selbenix.Data.TableProcessor;
 using Xunit;
 
@@ -76,6 +78,21 @@ namespace MiveRia.Tests
                 // On SQL CE an overwrite deletes the old row first, so "A" is deleted twice.
                 Assert.Equal(new[] { "A", "A" }, deleted);
                 Assert.Equal(1, tp.GetNextSequenceNumber(new tblWidget(), new tblWidget().Counter));
+            }
+        }
+
+        [Fact]
+        public void GetColValuesAppliesItsAddSQL()
+        {
+            using (TempCeDatabase db = new TempCeDatabase())
+            {
+                clsTableProcessor<tblWidget>.EnsureTableExists(db.Data);
+                clsTableProcessor<tblWidget> tp = new clsTableProcessor<tblWidget>(db.Data);
+                foreach (long n in new long[] { 6, 100, 3 }) tp.Save(tblWidget.Make("W" + n, n, "same"));
+                tblWidget w = new tblWidget();
+                w.Note.Value = "same";
+                DataSet ds = tp.GetColValues(new clsColumn[] { w.Note }, new clsColumn[] { w.Counter }, "ORDER BY [Counter] DESC");
+                Assert.Equal(new long[] { 100, 6, 3 }, ds.Tables[0].Rows.Cast<DataRow>().Select(r => System.Convert.ToInt64(r[0])));
             }
         }
 

@@ -42,8 +42,14 @@ namespace MiveRia.Tests
                 Assert.Equal(new[] { "B", "C" }, tp.FindByPopulatedCols_Range(new tblWidget(), 2, 3).Select(w => w.WidgetID.Value));
                 Assert.Equal(new[] { "A", "B", "C", "D" }, tp.GetList("ORDER BY [Widget ID]").Select(w => w.WidgetID.Value));
 
-                // A string of Length 0 is an [nvarchar] (max) column.
-                Assert.True(new clsTableProcessor<tblMemo>(cData).CreateTable());
+                // A string of Length 0 is an [nvarchar] (max) column that keeps the whole text.
+                clsTableProcessor<tblMemo> memos = new clsTableProcessor<tblMemo>(cData);
+                Assert.True(memos.CreateTable());
+                tblMemo memo = new tblMemo();
+                memo.MemoID.Value = "M";
+                memo.Text.Value = "a long memo text";
+                Assert.True(memos.Save(memo));
+                Assert.Equal("a long memo text", memos.FindByPK(memo).Text.Value);
             }
         }
 
