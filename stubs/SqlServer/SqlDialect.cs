@@ -1,7 +1,8 @@
 // Part of the SQL Server stand-in: splits a T-SQL batch into statements and translates only the
 // forms the project sends that SQLite lacks: the sysobjects lookup, TOP n, WITH (NOLOCK)/(XLOCK),
 // IF @@ROWCOUNT = 0 BEGIN ... END, BEGIN/COMMIT/ROLLBACK TRANSACTION, USE [db], SET LOCK_TIMEOUT,
-// PRIMARY KEY CLUSTERED, TEXTPTR/WRITETEXT/UPDATETEXT. ROW_NUMBER() over runs in SQLite as it is.
+// PRIMARY KEY CLUSTERED, TEXTPTR/WRITETEXT/UPDATETEXT, CREATE TABLE's bracketed column types and
+// (max). ROW_NUMBER() over runs in SQLite as it is.
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

@@ -1,7 +1,8 @@
 // Stand-in for System.Data.SqlServerCe (SQL Server Compact), which exists only for Windows.
 // It holds only the members the project calls and hands every statement to SQLite through
 // Mono.Data.Sqlite, translating the few SQL Server Compact forms the project sends that SQLite
-// lacks: table hints WITH (NOLOCK)/(XLOCK), INFORMATION_SCHEMA.TABLES and SELECT TOP (n).
+// lacks: table hints WITH (NOLOCK)/(XLOCK), INFORMATION_SCHEMA.TABLES, SELECT TOP (n) and the
+// bracketed column types of CREATE TABLE.
 using System.Data;
 using System.Data.Common;
 using System.Text.RegularExpressions;
