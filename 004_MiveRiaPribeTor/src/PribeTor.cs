@@ -133,6 +133,13 @@ namespace MiveRia.PribeTor
 
         public void DeleteComponent(tblComponent Component)
         {
+            DeleteSubComponents(Component);
+            tblComponent.Delete(this.tpComponents, Component);
+        }
+
+        // Deletes every stored sub-component of the component, with its texts.
+        private void DeleteSubComponents(tblComponent Component)
+        {
             tblSubComponent cFilterSubComponent = new tblSubComponent();
 
             cFilterSubComponent.ComponentName.Value = Component.ComponentName.Value;
@@ -145,20 +152,16 @@ namespace MiveRia.PribeTor
                     tblSubComponent.Delete(this.tpSubComponents, cSubComponentRecord);
                 }
             }
-
-            tblComponent.Delete(this.tpComponents, Component);
         }
 
         public void SaveComponent(tblComponent Component, List<tblSubComponent> SubComponents)
         {
-            // Each given sub-component row is deleted before it is saved again, so saving acts as
-            // a replace for those keys. The parent row is saved before the sub-components are
-            // written back.
-            foreach (tblSubComponent cSubComponent in SubComponents)
-            {
-                tblSubComponent.Delete(this.tpSubComponents, cSubComponent);
-            }
+            // The parent row is saved first, then the stored sub-components are deleted and the
+            // given ones written back, so saving replaces the stored list. The parent's new texts
+            // are written while the old sub-component texts still hold their IDs, so the old IDs
+            // that each sub-component's Save deletes are never the parent's.
             tblComponent.Save(this.tpComponents, Component);
+            DeleteSubComponents(Component);
 
             foreach (tblSubComponent cSubComponent in SubComponents)
             {

@@ -249,8 +249,11 @@ namespace MiveRia.PribeTor
             pComponent.ObjectText                          = cCurrentComponent.ObjectText;
             pComponent.ScriptText                          = cCurrentComponent.ScriptText;
             pComponent.Changed.Value                       = true;
-            // The creator stamps are carried over unchanged, while the changed-by stamps below are
-            // set to the current user and machine on every save.
+            // The text IDs and creator stamps are carried over unchanged, so that Save replaces the
+            // stored text chains. The changed-by stamps below are set to the current user and machine
+            // on every save.
+            pComponent.ObjectTextID.Value                  = cCurrentComponent.ObjectTextID.Value;
+            pComponent.ScriptTextID.Value                  = cCurrentComponent.ScriptTextID.Value;
             pComponent.CreatedByUserID.Value               = cCurrentComponent.CreatedByUserID.Value;
             pComponent.CreatedMachine.Value                = cCurrentComponent.CreatedMachine.Value;
             pComponent.ChangedByUserID.Value               = Environment.UserName;

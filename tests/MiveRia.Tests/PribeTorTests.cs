@@ -126,6 +126,14 @@ namespace MiveRia.Tests
                 typeof(frmComponentEditor).GetMethod("txtComponentName_Leave", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                     .Invoke(editor, new object[] { name, EventArgs.Empty });
                 Ui.Find<TextBox>(editor, "txtDescription").Text = "a super component";
+                // Its own text, entered while it is not yet a SuperComponent.
+                Ui.Then(f =>
+                {
+                    Ui.Find<TextBox>(f, "txtObjectText").Text = "super object";
+                    Ui.Click(f, "OK");
+                    return true;
+                });
+                Ui.Find<Button>(editor, "cmdObjectText").PerformClick();
                 Ui.Find<ComboBox>(editor, "cboObjectType").Text = "SuperComponent";
 
                 // A new line through the detail screen, accepted.
@@ -149,19 +157,38 @@ namespace MiveRia.Tests
                 Assert.True(p.SubComponentExists("SUPER", "SUB1"));
 
                 // Load by name through the lookup.
-                Ui.Then(f =>
+                Action lookup = () =>
                 {
-                    ListBox names = Ui.Find<ListBox>(f, "lisComponents");
-                    if (names.Items.Count == 0) return false;
-                    names.SelectedItem = "SUPER";
-                    Ui.Click(f, "Select");
-                    return true;
-                });
-                Ui.Find<Button>(editor, "cmdLookup1").PerformClick();
+                    Ui.Then(f =>
+                    {
+                        ListBox names = Ui.Find<ListBox>(f, "lisComponents");
+                        if (names.Items.Count == 0) return false;
+                        names.SelectedItem = "SUPER";
+                        Ui.Click(f, "Select");
+                        return true;
+                    });
+                    Ui.Find<Button>(editor, "cmdLookup1").PerformClick();
+                };
+                lookup();
                 Assert.Equal("a super component", Ui.Find<TextBox>(editor, "txtDescription").Text);
                 Assert.Equal("SUB1", Ui.Find<ListView>(editor, "lisSubComponents").Items[0].SubItems[1].Text);
 
+                // Saved again unchanged, both texts stay their own.
+                Ui.Find<ToolStrip>(editor, "toolStrip1").Items["cmdSave"].PerformClick();
+                List<tblSubComponent> subs;
+                Assert.Equal("super object", p.LoadComponent("SUPER", out subs).ObjectText);
+                Assert.Equal(new[] { "sub object", "sub script" }, new[] { subs[0].ObjectText, subs[0].ScriptText });
+
+                // A line removed (Yes) is gone from the store after Save.
+                lookup();
+                Ui.Find<ListView>(editor, "lisSubComponents").Items[0].Selected = true;
+                Ui.ThenClick("Yes");
+                Ui.Find<Button>(editor, "cmdDeleteLine").PerformClick();
+                Ui.Find<ToolStrip>(editor, "toolStrip1").Items["cmdSave"].PerformClick();
+                Assert.False(p.SubComponentExists("SUPER", "SUB1"));
+
                 // Delete, confirmed.
+                lookup();
                 Ui.ThenClick("Yes");
                 Ui.Find<ToolStrip>(editor, "toolStrip1").Items["cmdDelete"].PerformClick();
                 editor.Close();
