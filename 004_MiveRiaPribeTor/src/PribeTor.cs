@@ -133,12 +133,13 @@ namespace MiveRia.PribeTor
 
         public void DeleteComponent(tblComponent Component)
         {
-            DeleteSubComponents(Component);
+            DeleteSubComponents(Component, new List<tblSubComponent>());
             tblComponent.Delete(this.tpComponents, Component);
         }
 
-        // Deletes every stored sub-component of the component, with its texts.
-        private void DeleteSubComponents(tblComponent Component)
+        // Deletes the stored sub-components of the component, with their texts, except those whose
+        // IDs are in KeptSubComponents.
+        private void DeleteSubComponents(tblComponent Component, List<tblSubComponent> KeptSubComponents)
         {
             tblSubComponent cFilterSubComponent = new tblSubComponent();
 
@@ -149,24 +150,25 @@ namespace MiveRia.PribeTor
             {
                 foreach (tblSubComponent cSubComponentRecord in cSubComponentArray)
                 {
-                    tblSubComponent.Delete(this.tpSubComponents, cSubComponentRecord);
+                    if (!KeptSubComponents.Exists(s => s.SubComponentID.Value == cSubComponentRecord.SubComponentID.Value))
+                        tblSubComponent.Delete(this.tpSubComponents, cSubComponentRecord);
                 }
             }
         }
 
         public void SaveComponent(tblComponent Component, List<tblSubComponent> SubComponents)
         {
-            // The parent row is saved first, then the stored sub-components are deleted and the
-            // given ones written back, so saving replaces the stored list. The parent's new texts
-            // are written while the old sub-component texts still hold their IDs, so the old IDs
-            // that each sub-component's Save deletes are never the parent's.
+            // The parent and the given sub-components are saved first, and the stored
+            // sub-components left out of the list are deleted last, so saving replaces the stored
+            // list and a save that fails part way deletes no stored record. Each Save writes its
+            // new texts before it deletes its old ones, so the old IDs deleted are never new ones.
             tblComponent.Save(this.tpComponents, Component);
-            DeleteSubComponents(Component);
 
             foreach (tblSubComponent cSubComponent in SubComponents)
             {
                 tblSubComponent.Save(this.tpSubComponents, cSubComponent);
             }
+            DeleteSubComponents(Component, SubComponents);
         }
 
         public List<tblComponent> LoadComponents(string[] ComponentNames)
@@ -291,6 +293,9 @@ namespace MiveRia.PribeTor
                     List<tblSubComponent> cSubComponentList;
 
                     tblComponent cSeperatorComponent = this.LoadComponent("SEPARATOR", out cSubComponentList);
+                    // With no SEPARATOR component in the catalogue, the buttons get no separators.
+                    if (cSeperatorComponent == null)
+                        continue;
                     // Each separator starts at the right edge of its button. With toolbar lefts 0
                     // and 62 and a first width of 60, the separator sits at 60, inside the 2 pixel
                     // gap before the next button.

@@ -269,7 +269,8 @@ namespace MiveRia.PribeTor
         private void cmdSave_Click(object sender, EventArgs e)
         {
             // The assembled record replaces the current one before the save is tried, so a retry
-            // after an error sends the same values.
+            // after an error sends the same values. ChangesHaveBeenMade stays set after an error, so
+            // the callers that save first can tell that the save failed.
             cCurrentComponent = AssembleComponent();
             try
             {
@@ -313,7 +314,11 @@ namespace MiveRia.PribeTor
                 {
                     DialogResult pDialogResult = PromptSaveChanges();
                     if (pDialogResult == DialogResult.Yes)
+                    {
                         cmdSave_Click(sender, e);
+                        if (ChangesHaveBeenMade)        // The save failed, so the edits stay on screen
+                            return;
+                    }
                     else if (pDialogResult == DialogResult.Cancel)
                         return;
                 }
@@ -374,7 +379,10 @@ namespace MiveRia.PribeTor
                     {
                         DialogResult pDialogResult = PromptSaveChanges();
                         if (pDialogResult == DialogResult.Yes)
+                        {
                             cmdSave_Click(sender, e);
+                            e.Cancel = ChangesHaveBeenMade;     // The save failed, so the window stays open
+                        }
                         else if (pDialogResult == DialogResult.Cancel)
                             e.Cancel = true;
                     }
@@ -400,7 +408,11 @@ namespace MiveRia.PribeTor
                     {
                         DialogResult pDialogResult =  PromptSaveChanges();
                         if (pDialogResult == DialogResult.Yes)
+                        {
                             cmdSave_Click(sender, e);
+                            if (ChangesHaveBeenMade)    // The save failed, so the edits stay on screen
+                                return;
+                        }
                         else if (pDialogResult == DialogResult.Cancel)
                             return;
                     }
@@ -439,6 +451,7 @@ namespace MiveRia.PribeTor
                 pNewSubComponent = pfrmComponentDetail.CurrentSubComponent;
                 cCurrentSubComponents.Add(pNewSubComponent);
                 RefreshSubComponentList();
+                ChangesHaveBeenMade = true;
             }
         }
         // End:     cmdAddLine_Click
@@ -462,6 +475,7 @@ namespace MiveRia.PribeTor
                     {
                         cCurrentSubComponents[lisSubComponents.SelectedIndices[0]] = pfrmComponentDetail.CurrentSubComponent;
                         RefreshSubComponentList();
+                        ChangesHaveBeenMade = true;
                     }
                 }
             }
@@ -474,6 +488,7 @@ namespace MiveRia.PribeTor
                 {
                     // Assign current component values
                     cCurrentComponent = pfrmComponentDetail.CurrentComponent;
+                    ChangesHaveBeenMade = true;
                 }
             }
         }
@@ -489,6 +504,7 @@ namespace MiveRia.PribeTor
                 {
                     cCurrentSubComponents.RemoveAt(lisSubComponents.SelectedIndices[0]);
                     RefreshSubComponentList();
+                    ChangesHaveBeenMade = true;
                 }
             }
         }

@@ -80,8 +80,8 @@ namespace MiveRia.PribeTor
         }
         private void ComponentEditortoolStripButton_Click(object sender, EventArgs e)
         {
-          // ShowDialog is modal, so after it closes the editor is hidden. Its reference is dropped
-          // here and a fresh editor is created on every click.
+          // ShowDialog is modal, so after it closes the editor is hidden and disposed. Its reference
+          // is dropped here and a fresh editor is created on every click.
           if ((this.cComponentEditorWindow != null) && (!this.cComponentEditorWindow.Visible))
             this.cComponentEditorWindow = null;
 
@@ -89,6 +89,7 @@ namespace MiveRia.PribeTor
           {
             this.cComponentEditorWindow = new frmComponentEditor(this.cPribeTor);
             this.cComponentEditorWindow.ShowDialog();
+            this.cComponentEditorWindow.Dispose();
 
             // Reload after the dialog closes so catalogue edits show up.
             this.RefreshComponentsList();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Selbenix.Data;
 using Selbenix.Data.TableProcessor;
 
@@ -65,20 +66,14 @@ namespace MiveRia.PribeTor
     }
 
     /// <summary>
-    /// Old text chains are deleted before new ones are written, and delete errors are ignored. If
-    /// writing the new text then fails, the record in the database still points at deleted IDs.
+    /// New text chains are written and the row saved before the old chains are deleted, and delete
+    /// errors are ignored. If writing the new text fails, the stored row keeps its old texts.
     /// </summary>
     public static void Save(clsTableProcessor<tblComponent> cTP, tblComponent cComponent)
     {
       clsTableProcessor<tblText> cTPText = new clsTableProcessor<tblText>(cTP.cData);
-      try
-      {
-        if (cComponent.ScriptTextID.Value != 0)
-          tblText.DeleteText(cTPText, cComponent.ScriptTextID.Value);
-        if (cComponent.ObjectTextID.Value != 0)
-          tblText.DeleteText(cTPText, cComponent.ObjectTextID.Value);
-      }
-      catch { }
+      long iOldScriptTextID = cComponent.ScriptTextID.Value;
+      long iOldObjectTextID = cComponent.ObjectTextID.Value;
 
       try
       {
@@ -91,20 +86,29 @@ namespace MiveRia.PribeTor
       }
       // Runs only after both text IDs are assigned, so the saved row references the new chains.
       cTP.Save(cComponent, true);
+
+      try
+      {
+        if (iOldScriptTextID != 0)
+          tblText.DeleteText(cTPText, iOldScriptTextID);
+        if (iOldObjectTextID != 0)
+          tblText.DeleteText(cTPText, iOldObjectTextID);
+      }
+      catch { }
     }
 
     /// <summary>
-    /// Returns false only when the name does not occur at all.
+    /// Returns false only when the property does not occur at all.
     /// </summary>
     public bool SetProperty(string sPropertyName, string sValue)
     {
-      if (ObjectText.Contains(sPropertyName) == false)
+      Match cProperty = FindProperty(sPropertyName);
+      if (cProperty.Success == false)
         return false;
 
-      // Takes the first quoted value after the first occurrence of the name, which may sit inside
-      // another property's name or value. Example: name="abc" gives iStart at the first quote, so
-      // the value between the two quotes is replaced.
-      int iStart = ObjectText.IndexOf('"', ObjectText.IndexOf(sPropertyName));
+      // Takes the quoted value after the property's name. Example: name="abc" gives iStart at the
+      // first quote, so the value between the two quotes is replaced.
+      int iStart = cProperty.Index + cProperty.Length - 1;
       int iEnd = ObjectText.IndexOf('"', iStart + 1);
 
       ObjectText = ObjectText.Substring(0, iStart + 1) + sValue + ObjectText.Substring(iEnd);
@@ -113,28 +117,37 @@ namespace MiveRia.PribeTor
 
     public string GetProperty(string sPropertyName)
     {
-      if (ObjectText.Contains(sPropertyName) == false)
+      Match cProperty = FindProperty(sPropertyName);
+      if (cProperty.Success == false)
         return "";
 
-      int iStart = ObjectText.IndexOf('"', ObjectText.IndexOf(sPropertyName));
+      int iStart = cProperty.Index + cProperty.Length - 1;
       int iEnd = ObjectText.IndexOf('"', iStart + 1);
 
       return ObjectText.Substring(iStart + 1, iEnd - iStart - 1);
     }
+
+    // The name counts only as a whole word that starts the text or follows white space and is
+    // followed by its opening quote, so it is not found inside another property's name or value.
+    private Match FindProperty(string sPropertyName)
+    {
+      return Regex.Match(ObjectText, @"(?<!\S)" + Regex.Escape(sPropertyName) + @"\s*=?\s*""");
+    }
     /// <summary>
-    /// Replaces every %key% placeholder. Returns false when none exists. A value that itself
-    /// contains %key% loops forever, since the while re-finds it.
+    /// Replaces every %key% placeholder. Returns false when none exists. The search goes on after
+    /// each inserted value, so a value that itself contains %key% is not replaced again.
     /// </summary>
     public bool ReplaceKey(string sKeyname, string sValue)
     {       
       if (ScriptText.Contains("%" + sKeyname + "%") == false)
         return false;
 
-      while (ScriptText.Contains("%" + sKeyname + "%"))
+      int iStart = ScriptText.IndexOf("%" + sKeyname + "%");
+      while (iStart >= 0)
       {
-        int iStart = ScriptText.IndexOf("%" + sKeyname + "%");
         // The length plus 2 skips the key and its two percent signs.
         ScriptText = ScriptText.Substring(0, iStart) + sValue + ScriptText.Substring(iStart+sKeyname.Length+2);
+        iStart = ScriptText.IndexOf("%" + sKeyname + "%", iStart + sValue.Length);
       }
       return true;
 
@@ -195,14 +208,8 @@ namespace MiveRia.PribeTor
     public static void Save(clsTableProcessor<tblSubComponent> cTP, tblSubComponent cSubComponent)
     {
       clsTableProcessor<tblText> cTPText = new clsTableProcessor<tblText>(cTP.cData);
-      try
-      {
-        if (cSubComponent.ScriptTextID.Value != 0)
-          tblText.DeleteText(cTPText, cSubComponent.ScriptTextID.Value);
-        if (cSubComponent.ObjectTextID.Value != 0)
-          tblText.DeleteText(cTPText, cSubComponent.ObjectTextID.Value);
-      }
-      catch { }
+      long iOldScriptTextID = cSubComponent.ScriptTextID.Value;
+      long iOldObjectTextID = cSubComponent.ObjectTextID.Value;
 
       try
       {
@@ -214,6 +221,15 @@ namespace MiveRia.PribeTor
         throw new TableProcessorException("Failed to write text objects to database", ee, "");
       }
       cTP.Save(cSubComponent, true);
+
+      try
+      {
+        if (iOldScriptTextID != 0)
+          tblText.DeleteText(cTPText, iOldScriptTextID);
+        if (iOldObjectTextID != 0)
+          tblText.DeleteText(cTPText, iOldObjectTextID);
+      }
+      catch { }
     }
   }
 

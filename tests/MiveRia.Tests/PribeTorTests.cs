@@ -73,6 +73,10 @@ namespace MiveRia.Tests
             p.SaveComponent(c, subs);
             // Saving again replaces the rows and their texts.
             p.SaveComponent(c, subs);
+            // A save whose sub-component texts cannot be written keeps the stored ones.
+            p.cCEData.Execute("CREATE TEMP TRIGGER NoSubText BEFORE INSERT ON [DWG_TextObj_MSTR] WHEN NEW.[Text Value] LIKE 'ss%' BEGIN SELECT RAISE(ABORT, 'no room'); END");
+            Assert.Throws<TableProcessorException>(() => p.SaveComponent(c, subs));
+            p.cCEData.Execute("DROP TRIGGER NoSubText");
 
             Assert.True(p.ComponentExists("LOOKUP"));
             Assert.False(p.ComponentExists("NONE"));
@@ -106,6 +110,11 @@ namespace MiveRia.Tests
             Assert.True(c.SetProperty("PositionLeft", "144"));
             Assert.False(c.SetProperty("Missing", "1"));
             Assert.Equal("Button PositionLeft=\"144\" SizeWidth=\"60\"", c.ObjectText);
+            // A name inside an earlier property's name is not that property.
+            c.ObjectText = "Button PromptPositionLeft=\"2\" PositionLeft=\"0\"";
+            Assert.Equal("0", c.GetProperty("PositionLeft"));
+            Assert.True(c.SetProperty("PositionLeft", "144"));
+            Assert.Equal("Button PromptPositionLeft=\"2\" PositionLeft=\"144\"", c.ObjectText);
 
             c.ScriptText = "get %table%; save %table%;";
             Assert.True(c.ReplaceKey("table", "RM_Customer_MSTR"));
@@ -179,22 +188,47 @@ namespace MiveRia.Tests
                 Assert.Equal("super object", p.LoadComponent("SUPER", out subs).ObjectText);
                 Assert.Equal(new[] { "sub object", "sub script" }, new[] { subs[0].ObjectText, subs[0].ScriptText });
 
-                // A line removed (Yes) is gone from the store after Save.
+                // A line removed (Yes) is an unsaved change that Clear offers to save. While the
+                // texts cannot be written, that save fails: the edit stays on screen and the stored
+                // record keeps its texts. Once they can, the line is gone from the store.
                 lookup();
                 Ui.Find<ListView>(editor, "lisSubComponents").Items[0].Selected = true;
                 Ui.ThenClick("Yes");
                 Ui.Find<Button>(editor, "cmdDeleteLine").PerformClick();
-                Ui.Find<ToolStrip>(editor, "toolStrip1").Items["cmdSave"].PerformClick();
+                p.cCEData.Execute("CREATE TEMP TRIGGER NoText BEFORE INSERT ON [DWG_TextObj_MSTR] BEGIN SELECT RAISE(ABORT, 'no room'); END");
+                Ui.ThenClick("Yes");
+                Ui.ThenClick("OK");
+                Ui.Find<ToolStrip>(editor, "toolStrip1").Items["cmdClear"].PerformClick();
+                Assert.Equal("SUPER", name.Text);
+                Assert.Equal("super object", p.LoadComponent("SUPER", out subs).ObjectText);
+                p.cCEData.Execute("DROP TRIGGER NoText");
+                Ui.ThenClick("Yes");
+                Ui.Find<ToolStrip>(editor, "toolStrip1").Items["cmdClear"].PerformClick();
                 Assert.False(p.SubComponentExists("SUPER", "SUB1"));
 
                 // Delete, confirmed.
                 lookup();
                 Ui.ThenClick("Yes");
                 Ui.Find<ToolStrip>(editor, "toolStrip1").Items["cmdDelete"].PerformClick();
+
+                // The object text of a new component that is no SuperComponent is offered for
+                // saving on close.
+                name.Text = "PLAIN";
+                typeof(frmComponentEditor).GetMethod("txtComponentName_Leave", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(editor, new object[] { name, EventArgs.Empty });
+                Ui.Then(f =>
+                {
+                    Ui.Find<TextBox>(f, "txtObjectText").Text = "plain object";
+                    Ui.Click(f, "OK");
+                    return true;
+                });
+                Ui.Find<Button>(editor, "cmdObjectText").PerformClick();
+                Ui.ThenClick("Yes");
                 editor.Close();
             });
             Assert.False(p.ComponentExists("SUPER"));
             Assert.False(p.SubComponentExists("SUPER", "SUB1"));
+            Assert.Equal("plain object", p.LoadComponent("PLAIN", out _).ObjectText);
         }
 
         static string[] BuildWindow(string windowType, string height, string width, params string[] components)
@@ -277,6 +311,9 @@ namespace MiveRia.Tests
                 "Button PositionLeft=\"383\" PositionTop=\"300\" SizeWidth=\"75\" SizeHeight=\"24\" Appearance=\"3D Border\" BackColor=\"System - Button Face\"", "{OK}",
                 "Button PositionLeft=\"300\" PositionTop=\"300\" SizeWidth=\"75\" SizeHeight=\"24\" Appearance=\"3D Border\" BackColor=\"System - Button Face\"", "{CANCEL}",
             }, lines);
+
+            // With no SEPARATOR in the catalogue, a master-file toolbar gets no separators.
+            Assert.Equal(new[] { "{OK}", "{CANCEL}" }, BuildWindow("MasterfileWindows", "rbHeightMedium", "rbWidthMedium", "OK", "CANCEL").Where(l => l.StartsWith("{")));
         }
     }
 }
