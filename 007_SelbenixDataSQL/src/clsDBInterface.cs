@@ -32,7 +32,11 @@ namespace Selbenix.Data.SQL
             RegistryKey rk = soft.OpenSubKey(sKeyname);
             if (rk == null)
             {
-                soft.CreateSubKey(sKeyname);
+                soft.CreateSubKey(sKeyname).Close();
+            }
+            else
+            {
+                rk.Close();
             }
             soft.Close();
         }
@@ -52,6 +56,7 @@ namespace Selbenix.Data.SQL
                 }
                 catch
                 {
+                    rk.Close();
                     return String.Empty;
                 }
             }
@@ -75,7 +80,7 @@ namespace Selbenix.Data.SQL
 
         public bool GetRegData()
         {
-            RegistryKey rk;
+            RegistryKey rk = null;
             try
             {
                 rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\" + sRegKey, true);
@@ -91,6 +96,10 @@ namespace Selbenix.Data.SQL
             }
             catch
             {
+                if (rk != null)
+                {
+                    rk.Close();
+                }
                 System.Windows.Forms.MessageBox.Show("System Connection Information Is Unavailable At This Time. Please check registry settings.", "Error", MessageBoxButtons.OK);
                 return false;
             }
@@ -279,7 +288,18 @@ namespace Selbenix.Data.SQL
                         }
                         else
                         {
-                            return AttemptRetrievalOfData(sSQL);
+                            try
+                            {
+                                return AttemptRetrievalOfData(sSQL);
+                            }
+                            catch (Exception E)
+                            {
+                                oResult.Result = enResult.rStatementError;
+                                oResult.ErrorMessage = "Re-execute after timeout failed: " + E.Message;
+                                oResult.ErrorDetails = E.ToString();
+                                oResult.RecordsAffected = 0;
+                                return oResult;
+                            }
                         }
                     case 233:
                         clsResult oResC = GetConnected();
@@ -402,7 +422,18 @@ namespace Selbenix.Data.SQL
                         }
                         else
                         {
-                            return DoSQLExecute(sSQL);
+                            try
+                            {
+                                return DoSQLExecute(sSQL);
+                            }
+                            catch (Exception E)
+                            {
+                                oResult.Result = enResult.rStatementError;
+                                oResult.ErrorMessage = "Re-execute after timeout failed: " + E.Message;
+                                oResult.ErrorDetails = E.ToString();
+                                oResult.RecordsAffected = 0;
+                                return oResult;
+                            }
                         }
                     case 233:
                         clsResult oResC = GetConnected();
@@ -509,7 +540,11 @@ namespace Selbenix.Data.SQL
                 oResult.Result = enResult.rNoRegistry;
                 return oResult;
             }
-            cRegistry.GetRegData();
+            if (!cRegistry.GetRegData())
+            {
+                oResult.Result = enResult.rNoRegistry;
+                return oResult;
+            }
             ServerName = cRegistry.sServerName;
             UserID = cRegistry.sUserID;
             DBName = cRegistry.sDBName;
@@ -532,17 +567,17 @@ namespace Selbenix.Data.SQL
                 oResult = new clsResult();
             }
 
-            pConnection = new SqlConnection();
             SqlConnectionStringBuilder scsb = new SqlConnectionStringBuilder();
 
             try
             {
-                //'/Check the current conn state. If it is open, then close
-                //'/it so we can reset the conn with new data.
-                if (pConnection.State == ConnectionState.Open)
+                //'/Check the current conn state. If it is open or broken, then
+                //'/close it so we can reset the conn with new data.
+                if (pConnection != null && pConnection.State != ConnectionState.Closed)
                 {
                     pConnection.Close();
                 }
+                pConnection = new SqlConnection();
 
                 //'/This sets up a connection string with all required info.
                 scsb.ConnectTimeout = 15;
