@@ -100,8 +100,10 @@ namespace Selbenix.Data.SQLCE
         {
             clsResult pResult = new clsResult();
             DataSet pSet = new DataSet();
-            SqlCeDataAdapter pAdapter = new SqlCeDataAdapter(sSQL, pConnection);
-            pAdapter.Fill(pSet);
+            using (SqlCeDataAdapter pAdapter = new SqlCeDataAdapter(sSQL, pConnection))
+            {
+                pAdapter.Fill(pSet);
+            }
 
             if (pSet.Tables[0].Rows.Count == 0)
             {
@@ -149,9 +151,9 @@ namespace Selbenix.Data.SQLCE
             // there are a lot of possible reasons for a SQL exception to be raised.
             // Try to see if we need to do anything to handle it first based on SQL vals
             // then decide to blanket return or continue
-            catch (System.Data.SqlClient.SqlException sqlex)
+            catch (SqlCeException sqlex)
             {
-                if (sqlex.Number == 1222)
+                if (sqlex.NativeError == 25090)
                 {
                     // lock request timeout
                     pResult.Result = enResult.rLockTimeoutExceeded;
@@ -160,7 +162,7 @@ namespace Selbenix.Data.SQLCE
                     pResult.RecordsAffected = 0;
                     return pResult;
                 }
-                if (sqlex.Number == 121)
+                if (sqlex.NativeError == 121)
                 {
                     // try to reconnect to db, and re-execute query, the first 
                     // method will guarantee a connection if possible
@@ -171,7 +173,7 @@ namespace Selbenix.Data.SQLCE
                     }
                     return AttemptRetrievalOfData(sSQL);
                 }
-                if (sqlex.Number == 233)
+                if (sqlex.NativeError == 233)
                 {
                     // connection timed out or was aborted
                     clsResult pConnectResult = GetConnected();
@@ -223,9 +225,11 @@ namespace Selbenix.Data.SQLCE
         private clsResult DoSQLExecute(string sSQL)
         {
             clsResult pResult = new clsResult();
-            SqlCeCommand pCommand = pConnection.CreateCommand();
-            pCommand.CommandText = sSQL;
-            pResult.RecordsAffected = pCommand.ExecuteNonQuery();
+            using (SqlCeCommand pCommand = pConnection.CreateCommand())
+            {
+                pCommand.CommandText = sSQL;
+                pResult.RecordsAffected = pCommand.ExecuteNonQuery();
+            }
             return pResult;
         }
 
@@ -284,9 +288,9 @@ namespace Selbenix.Data.SQLCE
             // there are a lot of possible reasons for a SQL exception to be raised.
             // Try to see if we need to do anything to handle it first based on SQL vals
             // then decide to blanket return or continue
-            catch (System.Data.SqlClient.SqlException sqlex)
+            catch (SqlCeException sqlex)
             {
-                if (sqlex.Number == 1222)
+                if (sqlex.NativeError == 25090)
                 {
                     // lock request timeout
                     pResult.Result = enResult.rLockTimeoutExceeded;
@@ -294,7 +298,7 @@ namespace Selbenix.Data.SQLCE
                     pResult.RecordsAffected = 0;
                     return pResult;
                 }
-                if (sqlex.Number == 121)
+                if (sqlex.NativeError == 121)
                 {
                     // try to reconnect to db, and re-execute query, the first 
                     // method will guarantee a connection if possible
@@ -305,7 +309,7 @@ namespace Selbenix.Data.SQLCE
                     }
                     return DoSQLExecute(sSQL);
                 }
-                if (sqlex.Number == 233)
+                if (sqlex.NativeError == 233)
                 {
                     // connection timed out or was aborted
                     clsResult pConnectResult = GetConnected();
@@ -455,19 +459,22 @@ namespace Selbenix.Data.SQLCE
                 pResult.ErrorDetails = "A Database File Name is required for SQL CE Connections";
                 return pResult;
             }
-            SqlCeEngine pDB = new SqlCeEngine("Data Source='" + DatabaseFileName + "'");
-            if (!System.IO.File.Exists(DatabaseFileName))
+            using (SqlCeEngine pDB = new SqlCeEngine("Data Source='" + DatabaseFileName + "'"))
             {
-                pDB.CreateDatabase();
+                if (!System.IO.File.Exists(DatabaseFileName))
+                {
+                    pDB.CreateDatabase();
+                }
             }
-            pConnection = new SqlCeConnection("Data Source='" + DatabaseFileName + "'");
 
             try
             {
-                if (pConnection.State == ConnectionState.Open)
+                // A connection made before is closed, so the new one replaces it.
+                if (pConnection != null && pConnection.State != ConnectionState.Closed)
                 {
                     pConnection.Close();
                 }
+                pConnection = new SqlCeConnection("Data Source='" + DatabaseFileName + "'");
                 pConnection.Open();
                 if (pConnection.State == ConnectionState.Open)
                 {

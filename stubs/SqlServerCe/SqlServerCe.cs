@@ -2,7 +2,8 @@
 // It holds only the members the project calls and hands every statement to SQLite through
 // Mono.Data.Sqlite, translating the few SQL Server Compact forms the project sends that SQLite
 // lacks: table hints WITH (NOLOCK)/(XLOCK), INFORMATION_SCHEMA.TABLES, SELECT TOP (n) and the
-// bracketed column types of CREATE TABLE.
+// bracketed column types of CREATE TABLE. A statement's error comes back as SqlCeException, with
+// native error 25090 when a lock held by another connection is still held after 2 seconds.
 using System.Data;
 using System.Data.Common;
 using System.Text.RegularExpressions;
@@ -13,6 +14,14 @@ namespace System.Data.SqlServerCe
     public class SqlCeException : DbException
     {
         public SqlCeException(string message, Exception inner) : base(message, inner) { }
+
+        public int NativeError { get; private set; }
+
+        internal static SqlCeException From(SqliteException e)
+        {
+            bool busy = e.ErrorCode == SQLiteErrorCode.Busy || e.ErrorCode == SQLiteErrorCode.Locked;
+            return new SqlCeException(busy ? "SQL Server Compact timed out waiting for a lock." : e.Message, e) { NativeError = busy ? 25090 : 0 };
+        }
     }
 
     /// <summary>Turns the project's SQL Server Compact statements into SQLite ones.</summary>
@@ -46,7 +55,7 @@ namespace System.Data.SqlServerCe
         }
     }
 
-    public class SqlCeEngine
+    public class SqlCeEngine : IDisposable
     {
         private readonly string sFile;
 
@@ -59,6 +68,8 @@ namespace System.Data.SqlServerCe
         {
             SqliteConnection.CreateFile(sFile);
         }
+
+        public void Dispose() { }
     }
 
     public class SqlCeConnection : IDisposable
@@ -67,7 +78,7 @@ namespace System.Data.SqlServerCe
 
         public SqlCeConnection(string connectionString)
         {
-            Inner = new SqliteConnection("Data Source=" + SqlCeDialect.FileOf(connectionString) + ";Version=3;FailIfMissing=True");
+            Inner = new SqliteConnection("Data Source=" + SqlCeDialect.FileOf(connectionString) + ";Version=3;FailIfMissing=True;Default Timeout=2");
         }
 
         public ConnectionState State { get { return Inner.State; } }
@@ -114,7 +125,7 @@ namespace System.Data.SqlServerCe
         public object Value { get { return cInner.Value; } set { cInner.Value = value; } }
     }
 
-    public class SqlCeCommand
+    public class SqlCeCommand : IDisposable
     {
         private readonly SqliteCommand cInner;
 
@@ -132,11 +143,20 @@ namespace System.Data.SqlServerCe
         public int ExecuteNonQuery()
         {
             cInner.CommandText = SqlCeDialect.Translate(CommandText);
-            return cInner.ExecuteNonQuery();
+            try
+            {
+                return cInner.ExecuteNonQuery();
+            }
+            catch (SqliteException e)
+            {
+                throw SqlCeException.From(e);
+            }
         }
+
+        public void Dispose() { cInner.Dispose(); }
     }
 
-    public class SqlCeDataAdapter
+    public class SqlCeDataAdapter : IDisposable
     {
         private readonly SqliteDataAdapter cInner;
 
@@ -145,6 +165,18 @@ namespace System.Data.SqlServerCe
             cInner = new SqliteDataAdapter(SqlCeDialect.Translate(sql), connection.Inner);
         }
 
-        public int Fill(DataSet dataSet) { return cInner.Fill(dataSet); }
+        public int Fill(DataSet dataSet)
+        {
+            try
+            {
+                return cInner.Fill(dataSet);
+            }
+            catch (SqliteException e)
+            {
+                throw SqlCeException.From(e);
+            }
+        }
+
+        public void Dispose() { cInner.Dispose(); }
     }
 }

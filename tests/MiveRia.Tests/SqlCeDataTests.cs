@@ -57,6 +57,12 @@ namespace MiveRia.Tests
                 {
                     Assert.Equal(enResult.rSuccess, res.Result);
                     Assert.True(copy.GetData("SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = 'T'").RecordRetrieved);
+                    // While the copy holds a lock on the file (SQLite's form, through the stand-in),
+                    // reads and writes on the first connection time out as such.
+                    copy.Execute("BEGIN EXCLUSIVE TRANSACTION");
+                    Assert.Equal(enResult.rLockTimeoutExceeded, db.Data.Execute("INSERT INTO [T] ([A]) VALUES ('1')").Result);
+                    Assert.Equal(enResult.rLockTimeoutExceeded, db.Data.GetData("SELECT [A] FROM [T]").Result);
+                    copy.Execute("ROLLBACK");
                 }
             }
         }
