@@ -168,7 +168,8 @@ public abstract class clsColumn
             {
                 return "";
             }
-            return Convert.ToString((this as clsColumnBinary).PointerAddress);
+            // The pointer's bytes as a binary literal, for example 0x0AFF.
+            return "0x" + BitConverter.ToString((this as clsColumnBinary).PointerAddress).Replace("-", "");
         }
         else if ((GetType() == typeof(clsColumnBoolean)) || GetType().IsSubclassOf(typeof(clsColumnBoolean)))
         {
@@ -199,9 +200,8 @@ public abstract class clsColumn
         }
         else if ((GetType() == typeof(clsColumnMoney)) || GetType().IsSubclassOf(typeof(clsColumnMoney)))
         {
-            // The "G" format uses the current culture, so the decimal separator can differ between
-            // machines.
-            return (this as clsColumnMoney).Value.ToString("G");
+            // The invariant culture keeps the decimal point whatever the machine's culture.
+            return (this as clsColumnMoney).Value.ToString("G", System.Globalization.CultureInfo.InvariantCulture);
         }
         else if ((GetType() == typeof(clsColumnTime)) || GetType().IsSubclassOf(typeof(clsColumnTime)))
         {

@@ -197,38 +197,45 @@ namespace Selbenix.Data.TableProcessor
         public bool Save(T Record, bool Overwrite)
         {
             cData.LogErrors = false;
-            if (Overwrite)
+            // A save that throws turns error logging back on as well.
+            try
             {
-                if (cData.GetType() == typeof(SQL.clsData))
+                if (Overwrite)
                 {
-                    bool Success = SaveNewOrExisting(Record);
-                    cData.LogErrors = true;
-                    return Success;
-                }
-
-            }
-
-            if (RecordExists(Record))
-            {
-
-                cData.LogErrors = true;
-                if (cData.GetType() == typeof(SQLCE.SQLData))
-                {
-                    if (Overwrite)
+                    if (cData.GetType() == typeof(SQL.clsData))
                     {
-                        Delete(Record);
-                        bool Success = SaveNew(Record);
+                        bool Success = SaveNewOrExisting(Record);
                         cData.LogErrors = true;
                         return Success;
                     }
+
                 }
-                return false;
+
+                if (RecordExists(Record))
+                {
+
+                    cData.LogErrors = true;
+                    if (cData.GetType() == typeof(SQLCE.SQLData))
+                    {
+                        if (Overwrite)
+                        {
+                            Delete(Record);
+                            bool Success = SaveNew(Record);
+                            cData.LogErrors = true;
+                            return Success;
+                        }
+                    }
+                    return false;
+                }
+
+                bool Rval = SaveNew(Record);
+                cData.LogErrors = true;
+                return Rval;
             }
-
-            bool Rval = SaveNew(Record);
-            cData.LogErrors = true;
-            return Rval;
-
+            finally
+            {
+                cData.LogErrors = true;
+            }
         }
 
         /// <summary>
@@ -358,9 +365,11 @@ namespace Selbenix.Data.TableProcessor
                     SQLCE.SQLData cD = (SQLCE.SQLData)cData;
                     SqlCeCommand Command;
                     string SQLStr = "UPDATE [" + Record.TableName + "] SET [" + Column.Name + "] = @Param1 " + AssembleSQLWhere(PKCols);
-                    Command = new SqlCeCommand(SQLStr, cD.pConnection);
-                    Command.Parameters.Add("@Param1", SqlDbType.Image).Value = BinaryObject;
-                    Command.ExecuteNonQuery();
+                    using (Command = new SqlCeCommand(SQLStr, cD.pConnection))
+                    {
+                        Command.Parameters.Add("@Param1", SqlDbType.Image).Value = BinaryObject;
+                        Command.ExecuteNonQuery();
+                    }
                     return true;
                 }
                 catch(Exception ex)
@@ -395,6 +404,10 @@ namespace Selbenix.Data.TableProcessor
                 catch (Exception ex)
                 {
                     throw new TPBinaryOpFailedException("Binary write against table " + Record.TableName + " failed", ex, cCommand.CommandText);
+                }
+                finally
+                {
+                    cCommand.Dispose();
                 }
                 
                 //And then chunk the damn thing up
@@ -433,10 +446,12 @@ namespace Selbenix.Data.TableProcessor
                     }
                     catch (Exception ex)
                     {
+                        cHugeStrCommand.Dispose();
                         throw new TPBinaryOpFailedException("Binary write against table " + Record.TableName + " failed", ex, cHugeStrCommand.CommandText);
                     }
                     cParamOffset.Value = cpos;
                 }
+                cHugeStrCommand.Dispose();
                 return true;//SUCCESS
             }
         }
@@ -619,6 +634,7 @@ namespace Selbenix.Data.TableProcessor
             clsColumn[] Cols;
             int n;
             int nRecords = 0;
+            int nAffected = 0;          // rows inserted by all the batches
             bool Error = false;
             SQLStr = "";
             foreach (T r in Records)
@@ -631,6 +647,7 @@ namespace Selbenix.Data.TableProcessor
                     {
                         Error = true;
                     }
+                    nAffected += cRes.RecordsAffected;
                     SQLStr = "";
                     nRecords = 1;
                 }
@@ -663,7 +680,7 @@ namespace Selbenix.Data.TableProcessor
                 throw new TPUpdateFailedException("Update/Insert of table " + Records[0].TableName + " failed", SQLStr);
             }
 
-            if (cRes.RecordsAffected == Records.Length)
+            if (nAffected + cRes.RecordsAffected == Records.Length)
             {
                 if (bRecordLocked)
                 {
@@ -1028,14 +1045,15 @@ namespace Selbenix.Data.TableProcessor
 
             clsResult cLocalRes;
             cDataNew = cData.GetNewInstanceOfMe(out cLocalRes);
-            cDataNew.Execute("SET LOCK_TIMEOUT 1000");
             if (cLocalRes.Result != enResult.rSuccess)
             {
                 return default(T);
             }
+            cDataNew.Execute("SET LOCK_TIMEOUT 1000");
             cLocalRes = cDataNew.BeginTransaction();
             if (cLocalRes.Result != enResult.rSuccess)
             {
+                cDataNew.Dispose();
                 return default(T);
             }
 
@@ -1424,6 +1442,7 @@ namespace Selbenix.Data.TableProcessor
 
             WhereColumns = GetPopulatedColumns(Record);
             strQuery = "SELECT ";
+            string strOuterColumns = "";    // the outer select reads the inner one's columns by name
 
             for (int i = 0; i < colValues.Length; i++)
             {
@@ -1435,14 +1454,14 @@ namespace Selbenix.Data.TableProcessor
                 {
                     strQuery += "[" + colValues[i].Name + "],";
                 }
-
+                strOuterColumns += "[" + colValues[i].Name + "],";
             }
 
 
 
             strQuery2 = strQuery + " ROW_NUMBER() over (order by " + GetPKColumnNamesInSQLFormat() + ") as rownumber from [" + Record.TableName + "] " + AssembleSQLWhere(WhereColumns);
 
-            strQuery = strQuery.TrimEnd(',') + " FROM (" + strQuery2 + ") a where rownumber between " + iStart.ToString() + " and " + iEnd.ToString();
+            strQuery = "SELECT " + strOuterColumns.TrimEnd(',') + " FROM (" + strQuery2 + ") a where rownumber between " + iStart.ToString() + " and " + iEnd.ToString();
 
 
 

@@ -64,9 +64,10 @@ namespace SqlServerStandIn
             // A size joins its type, as SQLite reads the declared type only so, and (max) is dropped.
             if (sql.StartsWith("CREATE TABLE", StringComparison.OrdinalIgnoreCase))
                 sql = Regex.Replace(sql, @"\[(bit|smallint|int|bigint|datetime|numeric|image|nvarchar)\]( (?=\(\d)| \(max\))?", "$1", I);
-            // Over a sub-query the pointer was already taken inside it.
+            // TEXTPTR takes a table's text or image column; a sub-query's column is refused.
             int sub = sql.IndexOf(" FROM (", StringComparison.OrdinalIgnoreCase);
-            if (sub > 0) sql = Regex.Replace(sql.Substring(0, sub), @"TEXTPTR\((\[[^\]]+\])\) as \[[^\]]+\]", "$1", I) + sql.Substring(sub);
+            if (sub > 0 && sql.Substring(0, sub).IndexOf("TEXTPTR(", StringComparison.OrdinalIgnoreCase) >= 0)
+                throw new InvalidOperationException("Argument data type varbinary is invalid for argument 1 of textptr function.");
             sql = Regex.Replace(sql, @"TEXTPTR\((\[[^\]]+\])\)", "CAST(printf('%d', rowid) AS BLOB)", I);
             Match top = Regex.Match(sql, @"^\s*SELECT\s+TOP\s*\(?\s*(\d+)\s*\)?", I);
             if (top.Success) sql = "SELECT" + sql.Substring(top.Length) + " LIMIT " + top.Groups[1].Value;

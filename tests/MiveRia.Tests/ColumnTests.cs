@@ -53,6 +53,8 @@ namespace MiveRia.Tests
             Assert.Equal("9000000000", l.ToSQLString());
             clsColumnBinary bin = new clsColumnBinary("P");
             Assert.Equal("", bin.ToSQLString());
+            bin.PointerAddress = new byte[] { 0x0A, 0xFF };
+            Assert.Equal("0x0AFF", bin.ToSQLString());
         }
 
         [Fact]

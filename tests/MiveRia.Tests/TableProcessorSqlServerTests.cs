@@ -50,12 +50,21 @@ namespace MiveRia.Tests
                 memo.Text.Value = "a long memo text";
                 Assert.True(memos.Save(memo));
                 Assert.Equal("a long memo text", memos.FindByPK(memo).Text.Value);
+
+                // More than 100 new records go in two batches, and all of them count as saved.
+                int saved = 0;
+                tp.RecordSaved += w => saved++;
+                Assert.True(tp.SaveBulk(Enumerable.Range(0, 101).Select(i => tblWidget.Make("N" + i, i, "")).ToArray(), false));
+                Assert.Equal(101, saved);
             }
         }
 
         [Fact]
         public void MoneyKeepsItsDecimalsOnBothAccessors()
         {
+            // Also on a machine whose culture writes a decimal comma.
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             using (clsData cData = SqlServer.Connect("money"))
             using (TempCeDatabase db = new TempCeDatabase())
             {
@@ -72,6 +81,7 @@ namespace MiveRia.Tests
                     Assert.Equal(new[] { 1m, 1.25m, 3.5m }, tp.FindByPopulatedCols(new tblWidget(), "ORDER BY [Widget ID]").Select(w => w.Price.Value));
                 }
             }
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
         }
 
         [Fact]
