@@ -78,15 +78,16 @@ namespace MiveRia.Snippets
                     //# Connect table processor
                     try
                     {
-                        // If this throws, tpSnippet stays null; RefreshSnippets then fails inside
-                        // its own catch, leaving the lists empty, and initialization is still
-                        // marked done.
+                        // If this throws, the error is shown and initialization is not marked
+                        // done, so a later Init tries again.
                         clsTableProcessor<tblSnippet>.EnsureTableExists(cCEData);
                         tpSnippet = new clsTableProcessor<tblSnippet>(cCEData);
                     }
                     catch (Exception E)
                     {
                         MessageBox.Show("Error: " + E.ToString(), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        cCEData.Dispose();
+                        return;
                     }
                 }
                 RefreshSnippets();

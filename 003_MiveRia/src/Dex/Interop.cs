@@ -1798,10 +1798,17 @@ namespace MiveRia.Dex
             lock (DynamicsAccessLock)
             {
                 // The argument comes back as object from RunWorkerAsync and is converted to
-                // string.
-                if (cDynamics.ExecuteSanscript( Convert.ToString(e.Argument), out sCompilerError) != 0)
+                // string. A released connection or a COM failure is logged as well.
+                try
                 {
-                    cMiveRia.cEventLog.LogEvent("Error executing background sanscript (script source): " + sCompilerError);
+                    if (cDynamics.ExecuteSanscript( Convert.ToString(e.Argument), out sCompilerError) != 0)
+                    {
+                        cMiveRia.cEventLog.LogEvent("Error executing background sanscript (script source): " + sCompilerError);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    cMiveRia.cEventLog.LogEvent("Error executing background sanscript: " + ex.ToString());
                 }
             }
         }
@@ -1957,9 +1964,10 @@ namespace MiveRia.Dex
             try
             {
                 InitializeDexConnection();
-                // These early returns report failure to the caller instead of throwing.
-                if (cDynamics == null) { return false; }
-                if (!cDynamics.Visible) { return false; }
+                // These early returns report failure to the caller instead of throwing, and clear
+                // the busy flag so caret polling resumes.
+                if (cDynamics == null) { bBusyLoadingResources = false; return false; }
+                if (!cDynamics.Visible) { bBusyLoadingResources = false; return false; }
             }
             catch (Exception e)
             {
