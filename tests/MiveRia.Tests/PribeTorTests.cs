@@ -131,18 +131,28 @@ namespace MiveRia.Tests
                 frmComponentEditor editor = new frmComponentEditor(p);
                 editor.Show();
                 TextBox name = Ui.Find<TextBox>(editor, "txtComponentName");
-                name.Text = "SUPER";
-                typeof(frmComponentEditor).GetMethod("txtComponentName_Leave", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(editor, new object[] { name, EventArgs.Empty });
+                // A name typed and left loads that component or starts a new one.
+                Action<string> enterName = n =>
+                {
+                    name.Text = n;
+                    typeof(frmComponentEditor).GetMethod("txtComponentName_Leave", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(editor, new object[] { name, EventArgs.Empty });
+                };
+                // The component's own object text, through the detail screen.
+                Action<string> enterObjectText = t =>
+                {
+                    Ui.Then(f =>
+                    {
+                        Ui.Find<TextBox>(f, "txtObjectText").Text = t;
+                        Ui.Click(f, "OK");
+                        return true;
+                    });
+                    Ui.Find<Button>(editor, "cmdObjectText").PerformClick();
+                };
+                enterName("SUPER");
                 Ui.Find<TextBox>(editor, "txtDescription").Text = "a super component";
                 // Its own text, entered while it is not yet a SuperComponent.
-                Ui.Then(f =>
-                {
-                    Ui.Find<TextBox>(f, "txtObjectText").Text = "super object";
-                    Ui.Click(f, "OK");
-                    return true;
-                });
-                Ui.Find<Button>(editor, "cmdObjectText").PerformClick();
+                enterObjectText("super object");
                 Ui.Find<ComboBox>(editor, "cboObjectType").Text = "SuperComponent";
 
                 // A new line through the detail screen, accepted.
@@ -213,16 +223,8 @@ namespace MiveRia.Tests
 
                 // The object text of a new component that is no SuperComponent is offered for
                 // saving on close.
-                name.Text = "PLAIN";
-                typeof(frmComponentEditor).GetMethod("txtComponentName_Leave", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(editor, new object[] { name, EventArgs.Empty });
-                Ui.Then(f =>
-                {
-                    Ui.Find<TextBox>(f, "txtObjectText").Text = "plain object";
-                    Ui.Click(f, "OK");
-                    return true;
-                });
-                Ui.Find<Button>(editor, "cmdObjectText").PerformClick();
+                enterName("PLAIN");
+                enterObjectText("plain object");
                 Ui.ThenClick("Yes");
                 editor.Close();
             });
