@@ -1,6 +1,4 @@
 using System;
-using System.Data.Common;
-using System.Data.SqlClient;
 
 namespace Selbenix.Data
 {

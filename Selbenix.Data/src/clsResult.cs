@@ -2,10 +2,6 @@ using System.Data;
 
 namespace Selbenix.Data
 {
-    /// <summary>
-    /// Values are not contiguous, so code must compare by name rather than assume sequential
-    /// numbering.
-    /// </summary>
     public enum enResult
     {
       rSuccess = 0,
