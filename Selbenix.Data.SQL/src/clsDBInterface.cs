@@ -100,7 +100,7 @@ namespace Selbenix.Data.SQL
                 {
                     rk.Close();
                 }
-                System.Windows.Forms.MessageBox.Show("System Connection Information Is Unavailable At This Time. Please check registry settings.", "Error", MessageBoxButtons.OK);
+                MessageBox.Show("System Connection Information Is Unavailable At This Time. Please check registry settings.", "Error", MessageBoxButtons.OK);
                 return false;
             }
         }
@@ -128,28 +128,27 @@ namespace Selbenix.Data.SQL
 
         public IDataAccessor GetNewInstanceOfMe(out clsResult Result)
         {
-            clsData cGrossDB = null;
+            clsData cNewData = null;
             if (cRegistry != null)
             {
-                cGrossDB = new clsData(cRegistry.sRegKey);
+                cNewData = new clsData(cRegistry.sRegKey);
             }
             else
             {
-                cGrossDB = new clsData("");
+                cNewData = new clsData("");
             }
 
-            cGrossDB.UserID = UserID;
-            cGrossDB.Password = Password;
-            cGrossDB.ServerName = ServerName;
-            cGrossDB.DBName = DBName;
-            clsResult oResult = cGrossDB.GetConnected();
-            if (oResult.Result != enResult.rSuccess)
+            cNewData.UserID = UserID;
+            cNewData.Password = Password;
+            cNewData.ServerName = ServerName;
+            cNewData.DBName = DBName;
+            Result = cNewData.GetConnected();
+            if (Result.Result != enResult.rSuccess)
             {
-                cGrossDB = null;
+                cNewData = null;
             }
-            Result = oResult;
 
-            return cGrossDB;
+            return cNewData;
         }
 
         public clsData(string sRegistryKeyName)
@@ -253,13 +252,13 @@ namespace Selbenix.Data.SQL
 
             if (pConnection.State == ConnectionState.Executing || pConnection.State == ConnectionState.Fetching)
             {
-                clsResult oResult2;
-                using (IDataAccessor dKey = GetNewInstanceOfMe(out oResult2))
+                clsResult oNewDataResult;
+                using (IDataAccessor cNewData = GetNewInstanceOfMe(out oNewDataResult))
                 {
                     //0 result means success
-                    if (oResult2.Result == enResult.rSuccess)
+                    if (oNewDataResult.Result == enResult.rSuccess)
                     {
-                        return dKey.GetData(sSQL);
+                        return cNewData.GetData(sSQL);
                     }
                 }
             }
@@ -389,13 +388,13 @@ namespace Selbenix.Data.SQL
 
             if (pConnection.State == ConnectionState.Executing || pConnection.State == ConnectionState.Fetching)
             {
-                clsResult oResult2;
-                using (IDataAccessor dKey = GetNewInstanceOfMe(out oResult2))
+                clsResult oNewDataResult;
+                using (IDataAccessor cNewData = GetNewInstanceOfMe(out oNewDataResult))
                 {
                     //0 result means success
-                    if (oResult2.Result == enResult.rSuccess)
+                    if (oNewDataResult.Result == enResult.rSuccess)
                     {
-                        return dKey.Execute(sSQL);
+                        return cNewData.Execute(sSQL);
                     }
                 }
             }
