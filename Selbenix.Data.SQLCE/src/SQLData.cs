@@ -1,12 +1,10 @@
 using System;
 using System.Data;
-
-using System.Data.SqlClient;
 using System.Data.SqlServerCe;
 
 namespace Selbenix.Data.SQLCE
 {
-    public class SQLData : Selbenix.Data.IDataAccessor, IDisposable
+    public class SQLData : IDataAccessor, IDisposable
     {
         public SqlCeConnection pConnection;
         public SqlCeDataAdapter pAdapter;
@@ -135,8 +133,7 @@ namespace Selbenix.Data.SQLCE
             if (pConnection.State == ConnectionState.Executing ||
                 pConnection.State == ConnectionState.Fetching)
             {
-                IDataAccessor pNewAccessor = null;
-                using (pNewAccessor = this.GetNewInstanceOfMe(out pSubResult))
+                using (IDataAccessor pNewAccessor = this.GetNewInstanceOfMe(out pSubResult))
                 {
                     if (pSubResult.Result == enResult.rSuccess)
                     {
@@ -270,8 +267,7 @@ namespace Selbenix.Data.SQLCE
             if (pConnection.State == ConnectionState.Executing ||
                 pConnection.State == ConnectionState.Fetching)
             {
-                IDataAccessor pNewAccessor = null;
-                using (pNewAccessor = this.GetNewInstanceOfMe(out pSubResult))
+                using (IDataAccessor pNewAccessor = this.GetNewInstanceOfMe(out pSubResult))
                 {
                     if (pSubResult.Result == enResult.rSuccess)
                     {
@@ -358,21 +354,21 @@ namespace Selbenix.Data.SQLCE
         }
         #endregion
 
-        #region Static Encrypt/Decrypt Functions
+        #region Static Encrypt Function
 
         public static string Encrypt(string sPassword)
         {
             string sEncrypt = "";
 
             char[] cBase = "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ~!@#$%^&*()':.,<>/?=-+_`".ToCharArray();
-            string sTestString = "";
+            string sTranslation = "";
             char cTemp;
             int iPos1, iPos2;
-            Random Trans = new Random(30071986);
+            Random cRandom = new Random(30071986);
             for (int i = 0; i < 100 + sPassword.Length; i++)
             {
-                iPos1 = Trans.Next(cBase.Length);
-                iPos2 = Trans.Next(cBase.Length);
+                iPos1 = cRandom.Next(cBase.Length);
+                iPos2 = cRandom.Next(cBase.Length);
                 cTemp = cBase[iPos1];
                 cBase[iPos1] = cBase[iPos2];
                 cBase[iPos2] = cTemp;
@@ -384,7 +380,7 @@ namespace Selbenix.Data.SQLCE
             //
             foreach (char c in cBase)
             {
-                sTestString += c.ToString();
+                sTranslation += c.ToString();
             }
 
             // now for every char in the password, come up with an
@@ -392,15 +388,15 @@ namespace Selbenix.Data.SQLCE
             // string and grabbing a few characters down from its spot
             foreach (char c in sPassword.ToCharArray())
             {
-                iPos2 = Trans.Next(sTestString.Length - 10);
-                if (sTestString.IndexOf(c) != -1)
+                iPos2 = cRandom.Next(sTranslation.Length - 10);
+                if (sTranslation.IndexOf(c) != -1)
                 {
-                    iPos1 = sTestString.IndexOf(c) + iPos2;
-                    if (iPos1 >= sTestString.Length)
+                    iPos1 = sTranslation.IndexOf(c) + iPos2;
+                    if (iPos1 >= sTranslation.Length)
                     {
-                        iPos1 -= sTestString.Length;
+                        iPos1 -= sTranslation.Length;
                     }
-                    cTemp = sTestString[iPos1];
+                    cTemp = sTranslation[iPos1];
                 }
                 else
                 {
