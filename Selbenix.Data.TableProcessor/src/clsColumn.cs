@@ -2,7 +2,6 @@ namespace Selbenix.Data.TableProcessor
 {
 using System;
 using System.Collections.Generic;
-// filename clsColumn.cs
 
 public enum enDataType
 {
@@ -210,18 +209,18 @@ public abstract class clsColumn
         else if ((GetType() == typeof(clsColumnString)) || GetType().IsSubclassOf(typeof(clsColumnString)))
         {
             String sValue;
-            clsColumnString tempColumn;
-            tempColumn = this as clsColumnString;
+            clsColumnString cStringColumn;
+            cStringColumn = this as clsColumnString;
             // Text longer than Length is cut to Length characters before quotes are doubled, so
             // the result can exceed Length. Example: Length 3 and "O'Neil" gives "O'N", then
             // "O''N". Length 0 means no limit, as in CreateTable's [nvarchar] (max).
-            if (tempColumn.Length > 0 && tempColumn.Value.Length > tempColumn.Length)
+            if (cStringColumn.Length > 0 && cStringColumn.Value.Length > cStringColumn.Length)
             {
-                   sValue = tempColumn.Value.Substring(0, tempColumn.Length);
+                   sValue = cStringColumn.Value.Substring(0, cStringColumn.Length);
             }
             else
             {
-                sValue = tempColumn.Value;
+                sValue = cStringColumn.Value;
             }
             // Each single quote is doubled so the text can sit inside a quoted literal.
             return sValue.Replace("'", "''");

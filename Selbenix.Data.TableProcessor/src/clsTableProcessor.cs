@@ -24,7 +24,7 @@ namespace Selbenix.Data.TableProcessor
         #region Events
         public event RecordSavedEvent RecordSaved;
         /// <summary>
-        /// Deleagate declaration for Record Saved event
+        /// Delegate declaration for Record Saved event
         /// </summary>
         /// <param name="Record">Saved Record</param>
         public delegate void RecordSavedEvent(T Record);
@@ -93,7 +93,7 @@ namespace Selbenix.Data.TableProcessor
         #region Column Stuff
 
         /// <summary>
-        /// Creates a list of the clsColumn objects in a reccord
+        /// Creates a list of the clsColumn objects in a record
         /// </summary>
         /// <param name="Record">T</param>
         /// <returns>List of clsColumns</returns>
@@ -412,15 +412,15 @@ namespace Selbenix.Data.TableProcessor
                 
                 //And then chunk the damn thing up
                 SQLStr = "UPDATETEXT " + Record.TableName + ".[" + Column.Name + "] @Pointer @Offset 0 @Bytes";
-                SqlCommand cHugeStrCommand = new SqlCommand(SQLStr, cD.pConnection) ;
-                cHugeStrCommand.CommandTimeout = 900000;
+                SqlCommand cChunkCommand = new SqlCommand(SQLStr, cD.pConnection) ;
+                cChunkCommand.CommandTimeout = 900000;
 
-                Param = cHugeStrCommand.Parameters.Add("@Pointer", SqlDbType.Binary, 16);
+                Param = cChunkCommand.Parameters.Add("@Pointer", SqlDbType.Binary, 16);
                 Param.Value = Pointer;
 
-                Param = cHugeStrCommand.Parameters.Add("@Bytes", SqlDbType.Image, ChunkSize);
+                Param = cChunkCommand.Parameters.Add("@Bytes", SqlDbType.Image, ChunkSize);
 
-                SqlParameter cParamOffset = cHugeStrCommand.Parameters.Add("@Offset", SqlDbType.Int);
+                SqlParameter cParamOffset = cChunkCommand.Parameters.Add("@Offset", SqlDbType.Int);
                 cParamOffset.Value = 0;
 
                 int cpos = 0;
@@ -442,16 +442,16 @@ namespace Selbenix.Data.TableProcessor
                     Param.Value = DataChunk;
                     try
                     {
-                        cHugeStrCommand.ExecuteNonQuery();
+                        cChunkCommand.ExecuteNonQuery();
                     }
                     catch (Exception ex)
                     {
-                        cHugeStrCommand.Dispose();
-                        throw new TPBinaryOpFailedException("Binary write against table " + Record.TableName + " failed", ex, cHugeStrCommand.CommandText);
+                        cChunkCommand.Dispose();
+                        throw new TPBinaryOpFailedException("Binary write against table " + Record.TableName + " failed", ex, cChunkCommand.CommandText);
                     }
                     cParamOffset.Value = cpos;
                 }
-                cHugeStrCommand.Dispose();
+                cChunkCommand.Dispose();
                 return true;//SUCCESS
             }
         }
@@ -513,7 +513,7 @@ namespace Selbenix.Data.TableProcessor
         private bool SaveBulkAndOverwrite(T[] Records)
         {
             
-            string SQLStr, SQLInsCols, SQLInsVals;
+            string SQLStr, SQLInsVals;
             string CurrentRecordSQL = "";;
             string WhereClause = "";
             bool Updated = false;
@@ -628,7 +628,7 @@ namespace Selbenix.Data.TableProcessor
         /// </summary>
         private bool SaveBulkNoOverwrite(T[] Records)
         {
-            string SQLStr, SQLInsCols, SQLInsVals;
+            string SQLStr, SQLInsVals;
             string CurrentRecordSQL;
             clsResult cRes;
             clsColumn[] Cols;
@@ -727,7 +727,7 @@ namespace Selbenix.Data.TableProcessor
         /// <returns>True/False</returns>
         private bool SaveNewOrExisting(T Record)
         {
-            string SQLStr, SQLInsCols, SQLInsVals;
+            string SQLStr, SQLInsVals;
             clsResult cRes;
             clsColumn[] Cols;
             Cols = GetColumnList(Record).ToArray();
@@ -1434,7 +1434,7 @@ namespace Selbenix.Data.TableProcessor
         public T[] FindByPopulatedCols_Range(T Record, int iStart, int iEnd)
         {
             string strQuery;
-            String strQuery2;
+            String strInnerQuery;
             clsColumn[] WhereColumns, colValues;
             List<T> RecList = new List<T>();
             clsResult Result;
@@ -1459,18 +1459,14 @@ namespace Selbenix.Data.TableProcessor
 
 
 
-            strQuery2 = strQuery + " ROW_NUMBER() over (order by " + GetPKColumnNamesInSQLFormat() + ") as rownumber from [" + Record.TableName + "] " + AssembleSQLWhere(WhereColumns);
+            strInnerQuery = strQuery + " ROW_NUMBER() over (order by " + GetPKColumnNamesInSQLFormat() + ") as rownumber from [" + Record.TableName + "] " + AssembleSQLWhere(WhereColumns);
 
-            strQuery = "SELECT " + strOuterColumns.TrimEnd(',') + " FROM (" + strQuery2 + ") a where rownumber between " + iStart.ToString() + " and " + iEnd.ToString();
+            strQuery = "SELECT " + strOuterColumns.TrimEnd(',') + " FROM (" + strInnerQuery + ") a where rownumber between " + iStart.ToString() + " and " + iEnd.ToString();
 
 
 
 
             Result = cData.GetData(strQuery);
-            if (Result.Result == enResult.rStatementError)
-            {
-                throw new TableProcessorException("SQL Statement failed: " + Result.ErrorMessage, strQuery);
-            }
             if (Result.Result == enResult.rStatementError)
             {
                 throw new TableProcessorException("SQL Statement failed: " + Result.ErrorMessage, strQuery);
@@ -1488,15 +1484,15 @@ namespace Selbenix.Data.TableProcessor
             {
                 return null;
             }
-            T temp;
-            List<clsColumn> tempcolValues;
+            T rRec;
+            List<clsColumn> RecCols;
             foreach (DataRow drValues in Result.DataSet.Tables[0].Rows)
             {
 
 
-                temp = new T();
+                rRec = new T();
 
-                tempcolValues = GetColumnList(temp);
+                RecCols = GetColumnList(rRec);
                 for (int i = 0; i < drValues.ItemArray.Length; i++)
                 {
                     
@@ -1505,16 +1501,16 @@ namespace Selbenix.Data.TableProcessor
                     if (drValues.ItemArray[i] != DBNull.Value)
                     {
 
-                        tempcolValues[i].PointerAddress = (byte[])drValues.ItemArray[i];
+                        RecCols[i].PointerAddress = (byte[])drValues.ItemArray[i];
                     }
 
                 }
                 else
                 {
-                    tempcolValues[i].Value = drValues.ItemArray[i];
+                    RecCols[i].Value = drValues.ItemArray[i];
                 }
                 }
-                RecList.Add(temp);
+                RecList.Add(rRec);
             }
 
 
@@ -1545,10 +1541,6 @@ namespace Selbenix.Data.TableProcessor
             {
                 throw new TableProcessorException("SQL Statement failed: " + Result.ErrorMessage, SQLStr);
             }
-            if (Result.Result == enResult.rStatementError)
-            {
-                throw new TableProcessorException("SQL Statement failed: " + Result.ErrorMessage, SQLStr);
-            }    
             if (Result.Result == enResult.rExceptionRaised)
             {
                 throw new TableProcessorException(Result.ErrorMessage, SQLStr);
@@ -1566,8 +1558,8 @@ namespace Selbenix.Data.TableProcessor
             {
 
 
-                T temp = new T();
-                List<clsColumn> tempcolValues = GetColumnList_ExcludingImagesForCE(temp);
+                T rRec = new T();
+                List<clsColumn> RecCols = GetColumnList_ExcludingImagesForCE(rRec);
                 for (int i = 0; i < drValues.ItemArray.Length; i++)
                 {
 
@@ -1577,16 +1569,16 @@ namespace Selbenix.Data.TableProcessor
                         if (drValues.ItemArray[i] != DBNull.Value)
                         {
                             
-                            tempcolValues[i].PointerAddress = (byte[])drValues.ItemArray[i];
+                            RecCols[i].PointerAddress = (byte[])drValues.ItemArray[i];
                         }
 
                     }
                     else
                     {
-                        tempcolValues[i].Value = drValues.ItemArray[i];
+                        RecCols[i].Value = drValues.ItemArray[i];
                     }
                 }
-                RecList.Add(temp);
+                RecList.Add(rRec);
             }
             return RecList.ToArray();
         }
@@ -1655,7 +1647,7 @@ namespace Selbenix.Data.TableProcessor
         public bool CreateTable()
         {
             string SQLStr;
-            string PrimaryKeys ;
+            string ColumnType ;
             string OtherKeys ;
             T TableInfo = new T();
             clsColumn[] Cols;
@@ -1672,48 +1664,48 @@ namespace Selbenix.Data.TableProcessor
 
             for (int i = 0; i < Cols.Length; i++)
             {
-                PrimaryKeys = "";
+                ColumnType = "";
                 SQLStr += "[" + Cols[i].Name + "] ";
 
                 switch (Cols[i].DataType)
                 {
                     case enDataType.dtBoolean:
-                        PrimaryKeys += "[bit] NOT NULL";
+                        ColumnType += "[bit] NOT NULL";
                         break;
                     case enDataType.dtByte:
-                        PrimaryKeys += "[smallint] NOT NULL";
+                        ColumnType += "[smallint] NOT NULL";
                         break;
                     case enDataType.dtDate:
-                        PrimaryKeys += "[datetime] NOT NULL";
+                        ColumnType += "[datetime] NOT NULL";
                         break;
                     case enDataType.dtTime:
-                        PrimaryKeys += "[datetime] NOT NULL";
+                        ColumnType += "[datetime] NOT NULL";
                         break;
                     case enDataType.dtInt32:
-                        PrimaryKeys += "[int] NOT NULL";
+                        ColumnType += "[int] NOT NULL";
                         break;
                     case enDataType.dtInt64:
-                        PrimaryKeys += "[bigint] NOT NULL";
+                        ColumnType += "[bigint] NOT NULL";
                         break;
                     case enDataType.dtMoney:
-                        PrimaryKeys += "[numeric] (19,5) NOT NULL";
+                        ColumnType += "[numeric] (19,5) NOT NULL";
                         break;
                     case enDataType.dtPointer:
-                        PrimaryKeys += "[image] NULL";
+                        ColumnType += "[image] NULL";
                         break;
                     case enDataType.dtString:
                         if (Cols[i].Length == 0)
                         {
-                            PrimaryKeys += "[nvarchar] (max) " +  "NOT NULL";
+                            ColumnType += "[nvarchar] (max) " +  "NOT NULL";
                         }
                         else
                         {
-                            PrimaryKeys += "[nvarchar] (" + Cols[i].Length.ToString() + ") NOT NULL";
+                            ColumnType += "[nvarchar] (" + Cols[i].Length.ToString() + ") NOT NULL";
                         }
                         break;
                 }
 
-                SQLStr += PrimaryKeys + ",";
+                SQLStr += ColumnType + ",";
             }
             for (int j = 1; j < 11; j++)
             {
@@ -1791,7 +1783,7 @@ namespace Selbenix.Data.TableProcessor
             string SQLString = "";
             T tRecord = new T();
             clsColumn[] cCols;
-            List<T> GetList = new List<T>();
+            List<T> RecList = new List<T>();
             int n;
             clsResult cRes;
 
@@ -1825,7 +1817,7 @@ namespace Selbenix.Data.TableProcessor
             {
                 throw new TableProcessorException(ex.Message, ex, "");
             }
-            foreach (DataRow dr1 in cRes.DataSet.Tables[0].Rows)
+            foreach (DataRow dr in cRes.DataSet.Tables[0].Rows)
             {
                 T rRec = new T();
 
@@ -1836,13 +1828,13 @@ namespace Selbenix.Data.TableProcessor
                 {
                     if ((cCols[i].ListColumn) || (cCols[i].KeyNumber == 1))
                     {
-                        if (dr1.IsNull(dr1.Table.Columns[nRetCol]))
+                        if (dr.IsNull(dr.Table.Columns[nRetCol]))
                         {
                             ColVals.Add(null);
                         }
                         else
                         {
-                            ColVals.Add(dr1[nRetCol].ToString().Trim());
+                            ColVals.Add(dr[nRetCol].ToString().Trim());
                         }
                         nRetCol++;
                     }
@@ -1881,10 +1873,10 @@ namespace Selbenix.Data.TableProcessor
                     }
                 }
                 PopulateRecord(ref rRec, ColVals.ToArray());
-                GetList.Add(rRec);
+                RecList.Add(rRec);
             }
          
-         return GetList.ToArray();
+         return RecList.ToArray();
         }
 
         #endregion
