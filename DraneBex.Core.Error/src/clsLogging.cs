@@ -23,7 +23,7 @@ namespace DraneBex.Core.Error
 
 			clsResult res;
 
-			IDataAccessor data = (IDataAccessor)cData.GetNewInstanceOfMe(out res);
+			IDataAccessor data = cData.GetNewInstanceOfMe(out res);
 
 			if (res.Result != enResult.rSuccess)
 			{
