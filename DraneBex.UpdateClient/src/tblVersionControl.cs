@@ -56,17 +56,14 @@ namespace DraneBex.UpdateClient
         public static tblVersionControl DeserializeFromStream(Stream cStream)
         {
             XmlSerializer cSerializer = new XmlSerializer(typeof(tblVersionControl));
-            tblVersionControl cRetVal;
             try
             {
-                cRetVal = (tblVersionControl)cSerializer.Deserialize(cStream);                
+                return (tblVersionControl)cSerializer.Deserialize(cStream);
             }
             catch (Exception e)
             {
                 throw new UpdateClientException("Version file processing failed", e); 
             }
-
-            return cRetVal;
         }
     }
 }
