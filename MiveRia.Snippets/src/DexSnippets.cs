@@ -35,16 +35,16 @@ namespace MiveRia.Snippets
                 SnippetsList = new List<string>();
                 SnippetDict = new Dictionary<string, string>();
                 //# Get snippets
-                tblSnippet[] SSs = tpSnippet.FindByPopulatedCols(new tblSnippet());
-                if (SSs != null)
+                tblSnippet[] Snippets = tpSnippet.FindByPopulatedCols(new tblSnippet());
+                if (Snippets != null)
                 {
-                    foreach (tblSnippet SS in SSs)
+                    foreach (tblSnippet Snippet in Snippets)
                     {
-                        SnippetsList.Add(SS.SnippetID.Value);
+                        SnippetsList.Add(Snippet.SnippetID.Value);
                         // Dictionary.Add throws on a repeated snippet ID; the catch below then
                         // swallows it, leaving both collections part-filled and the update event
                         // unraised.
-                        SnippetDict.Add(SS.SnippetID.Value, SS.SnippetText.Value);
+                        SnippetDict.Add(Snippet.SnippetID.Value, Snippet.SnippetText.Value);
                     }
                 }
                 //# Trigger Snippet List Update event
@@ -68,10 +68,10 @@ namespace MiveRia.Snippets
                 if (!Directory.Exists(DBfolder)) { Directory.CreateDirectory(DBfolder); }
                 //# Connect to database
                 cCEData.DatabaseFileName = DBfolder + "\\DexSnippets.sdf";
-                clsResult Resutl = cCEData.GetConnected();
-                if (Resutl.Result != enResult.rSuccess)
+                clsResult cResult = cCEData.GetConnected();
+                if (cResult.Result != enResult.rSuccess)
                 {
-                    throw new ApplicationException("Unable to connect to MiveRia Snippets database: " + Resutl.Result.ToString() + ": " + Resutl.ErrorMessage);
+                    throw new ApplicationException("Unable to connect to MiveRia Snippets database: " + cResult.Result.ToString() + ": " + cResult.ErrorMessage);
                 }
                 else
                 {
