@@ -53,7 +53,7 @@ namespace MiveRia.PribeTor
             // selected.
             if (tComponent.WindowType.Value == ((colWindowType.enWinType)Enum.Parse(typeof(colWindowType.enWinType), this.cboWindowType.Text)))
               this.lisAvailableComponents.Items.Add(tComponent.ComponentName.Value);
-            else if ((int)tComponent.WindowType.Value == 0)
+            else if (tComponent.WindowType.Value == colWindowType.enWinType.AllWindowTypes)
               this.lisAvailableComponents.Items.Add(tComponent.ComponentName.Value);
           }
         }
@@ -107,7 +107,7 @@ namespace MiveRia.PribeTor
 
           this.lisSelectedComponents.Items.Add(this.lisAvailableComponents.SelectedItem);
           int iCurrentIndex = lisAvailableComponents.SelectedIndex; 
-          this.lisAvailableComponents.Items.RemoveAt((int)this.lisAvailableComponents.SelectedIndex); 
+          this.lisAvailableComponents.Items.RemoveAt(this.lisAvailableComponents.SelectedIndex); 
          
            // Keep the selection at the same position so the next item is ready. If the last item
            // was moved, select the one before it. For example, with 3 items, moving index 2 leaves
@@ -125,7 +125,7 @@ namespace MiveRia.PribeTor
 
          this.lisAvailableComponents.Items.Add(this.lisSelectedComponents.SelectedItem);
          int iCurrentIndex = lisSelectedComponents.SelectedIndex;
-         this.lisSelectedComponents.Items.RemoveAt((int)this.lisSelectedComponents.SelectedIndex); 
+         this.lisSelectedComponents.Items.RemoveAt(this.lisSelectedComponents.SelectedIndex); 
          
          if (lisSelectedComponents.Items.Count > iCurrentIndex)
             { lisSelectedComponents.SelectedIndex = iCurrentIndex; }
@@ -186,18 +186,18 @@ namespace MiveRia.PribeTor
         {
           // Load checks Medium in both groups, so each chain always sets a value.
           if(this.rbHeightLarge.Checked)
-           cPribeTor.iWindowHeight = 501;
+           cPribeTor.iWindowHeight = PribeTor.conLargeWindowHeight;
           else if(this.rbHeightMedium.Checked)
-           cPribeTor.iWindowHeight = 330;
+           cPribeTor.iWindowHeight = PribeTor.conMediumWindowHeight;
           else if(this.rbHeightSmall.Checked)
-           cPribeTor.iWindowHeight = 290;
+           cPribeTor.iWindowHeight = PribeTor.conSmallWindowHeight;
 
           if(this.rbWidthLarge.Checked)
-           cPribeTor.iWindowWidth = 722;
+           cPribeTor.iWindowWidth = PribeTor.conLargeWindowWidth;
           else if(this.rbWidthMedium.Checked)
-           cPribeTor.iWindowWidth = 466;
+           cPribeTor.iWindowWidth = PribeTor.conMediumWindowWidth;
           else if(this.rbWidthSmall.Checked)
-           cPribeTor.iWindowWidth = 197;
+           cPribeTor.iWindowWidth = PribeTor.conSmallWindowWidth;
 
           string[] ComponentNames = new string[this.lisSelectedComponents.Items.Count];
           this.lisSelectedComponents.Items.CopyTo(ComponentNames, 0);

@@ -250,25 +250,18 @@ namespace MiveRia.PribeTor
       tblText cText;
       
       long iNextTextID=iTextID;
-      try
+      while (iNextTextID != 0)
       {
-        while (iNextTextID != 0)
+        cText = new tblText();
+        cText.TextObjectID.Value = iNextTextID;
+        cText = cTP.FindByPK(cText);
+        if (cText != null)
         {
-          cText = new tblText();
-          cText.TextObjectID.Value = iNextTextID;
-          cText = cTP.FindByPK(cText);
-          if (cText != null)
-          {
-            sRetVal = sRetVal + cText.TextValue.Value;
-            iNextTextID = cText.NextTextObjectID.Value;
-          }
-          else
-            iNextTextID = 0;
+          sRetVal = sRetVal + cText.TextValue.Value;
+          iNextTextID = cText.NextTextObjectID.Value;
         }
-      }
-      catch
-      {
-        throw;
+        else
+          iNextTextID = 0;
       }
       return sRetVal;       
     }
@@ -305,18 +298,18 @@ namespace MiveRia.PribeTor
     {
       tblText cText = new tblText();
       long iSeqNo = 0;
-      long iTempNo = 0;
-      string sTemp;
-      List<string> colText = new List<string>();
-      sTemp = sText;
+      long iTextID = 0;
+      string sRemaining;
+      List<string> cChunks = new List<string>();
+      sRemaining = sText;
       // Strictly greater, so exactly 4000 characters stays one chunk rather than adding an empty
       // trailing row.
-      while (sTemp.Length > 4000)
+      while (sRemaining.Length > 4000)
       {
-        colText.Add(sTemp.Substring(0, 4000));
-        sTemp = sTemp.Substring(4000);
+        cChunks.Add(sRemaining.Substring(0, 4000));
+        sRemaining = sRemaining.Substring(4000);
       }
-      colText.Add(sTemp);
+      cChunks.Add(sRemaining);
 
       try
       {
@@ -324,17 +317,17 @@ namespace MiveRia.PribeTor
         // every row written so far.
         cTP.cData.BeginTransaction();
         iSeqNo = cTP.GetNextSequenceNumber(cText, cText.TextObjectID);
-        iTempNo = iSeqNo;
+        iTextID = iSeqNo;
 
-        for (int i = 0; i < colText.Count; i++)
+        for (int i = 0; i < cChunks.Count; i++)
         {
           cText = new tblText();
-          cText.TextObjectID.Value = iTempNo;
-          cText.TextValue.Value = colText[i];
-          if (colText.Count > i + 1)
-            cText.NextTextObjectID.Value = iTempNo + 1;
+          cText.TextObjectID.Value = iTextID;
+          cText.TextValue.Value = cChunks[i];
+          if (cChunks.Count > i + 1)
+            cText.NextTextObjectID.Value = iTextID + 1;
           cTP.Save(cText, false);
-          iTempNo++;
+          iTextID++;
         }
         cTP.cData.CommitTransaction();
         

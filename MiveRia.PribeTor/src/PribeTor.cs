@@ -37,7 +37,7 @@ namespace MiveRia.PribeTor
         public void Init()
         {
             cCEData = new SQLData();
-            clsResult result_private;
+            clsResult cResult;
 
             // The database lives in a per-user folder named after the product. The folder is
             // created first because the connection needs its directory to exist.
@@ -49,13 +49,13 @@ namespace MiveRia.PribeTor
             }
 
             cCEData.DatabaseFileName = sDatabaseDirectory + "\\PribeTor.sdf";
-            result_private = cCEData.GetConnected();
+            cResult = cCEData.GetConnected();
 
             // Any nonzero result stops initialisation with the code and message, so the table
             // processors are never built on a failed connection.
-            if (result_private.Result != 0)
+            if (cResult.Result != enResult.rSuccess)
             {
-                throw new System.ApplicationException("Unable to connect to PribeTor database: " + result_private.Result.ToString() + ": " + result_private.ErrorMessage);
+                throw new System.ApplicationException("Unable to connect to PribeTor database: " + cResult.Result.ToString() + ": " + cResult.ErrorMessage);
             }
 
             // Tables are ensured before the processors are constructed, so later lookups do not
@@ -221,10 +221,9 @@ namespace MiveRia.PribeTor
 
         private List<tblComponent> OrganiseButtons_ToolbarArea(List<tblComponent> cUsedComponents)
         {
-            List<tblComponent> cLocalUsedComponents = cUsedComponents;
             int iCurrentButtonLeft = 0;
 
-            foreach (tblComponent cComponent in cLocalUsedComponents)
+            foreach (tblComponent cComponent in cUsedComponents)
             {
                 if (cComponent.ObjectType.Value == colObjectType.enObjectType.Button)
                 {
@@ -240,16 +239,15 @@ namespace MiveRia.PribeTor
                     iCurrentButtonLeft = iCurrentButtonLeft + System.Convert.ToInt32(cComponent.GetProperty("SizeWidth")) + 2;
                 }
             }
-        return (cLocalUsedComponents);
+        return (cUsedComponents);
     }
 
         private List<tblComponent> OrganiseButtons_Footer(List<tblComponent> cUsedComponents)
         {
-            List<tblComponent> cLocalUsedComponents = cUsedComponents;
             int iCurrentButtonRight = 8; //Width of the resizing control
             int iButtonWidth = 0;
 
-            foreach (tblComponent cComponent in cLocalUsedComponents)
+            foreach (tblComponent cComponent in cUsedComponents)
             {
                 if (cComponent.ObjectType.Value == colObjectType.enObjectType.Button)
                 {
@@ -269,12 +267,11 @@ namespace MiveRia.PribeTor
                     iCurrentButtonRight = iCurrentButtonRight + 8 + iButtonWidth;
                 }
             }
-            return (cLocalUsedComponents);
+            return (cUsedComponents);
         }
 
         private List<tblComponent> AddButtonSeparators(List<tblComponent> cUsedComponents)
         {
-            List<tblComponent> cLocalUsedComponents = cUsedComponents;
             int i = 0;
             int iPositionLeft = 0;
             int iWidth = 0;
@@ -282,7 +279,7 @@ namespace MiveRia.PribeTor
             // The loop walks a snapshot because separators are appended to the same list, and
             // adding to a List while enumerating it throws InvalidOperationException. Appended
             // separators are not visited again.
-            foreach (tblComponent cComponent in cLocalUsedComponents.ToArray())
+            foreach (tblComponent cComponent in cUsedComponents.ToArray())
             {
                 if (cComponent.ObjectType.Value == colObjectType.enObjectType.Button)
                 {
@@ -292,60 +289,52 @@ namespace MiveRia.PribeTor
 
                     List<tblSubComponent> cSubComponentList;
 
-                    tblComponent cSeperatorComponent = this.LoadComponent("SEPARATOR", out cSubComponentList);
+                    tblComponent cSeparatorComponent = this.LoadComponent("SEPARATOR", out cSubComponentList);
                     // With no SEPARATOR component in the catalogue, the buttons get no separators.
-                    if (cSeperatorComponent == null)
+                    if (cSeparatorComponent == null)
                         continue;
                     // Each separator starts at the right edge of its button. With toolbar lefts 0
                     // and 62 and a first width of 60, the separator sits at 60, inside the 2 pixel
                     // gap before the next button.
-                    cSeperatorComponent.SetProperty("PositionLeft", System.Convert.ToString(iPositionLeft + iWidth));
+                    cSeparatorComponent.SetProperty("PositionLeft", System.Convert.ToString(iPositionLeft + iWidth));
                     // The object type and name are overwritten after loading, so every separator
                     // is its own loaded instance and will not be taken for a Button on a later
                     // pass.
-                    cSeperatorComponent.ObjectType.Value = colObjectType.enObjectType.ButtonSeperator;
-                    cSeperatorComponent.ComponentName.Value = "Button Separator";
+                    cSeparatorComponent.ObjectType.Value = colObjectType.enObjectType.ButtonSeperator;
+                    cSeparatorComponent.ComponentName.Value = "Button Separator";
 
-                    cLocalUsedComponents.Add(cSeperatorComponent);
+                    cUsedComponents.Add(cSeparatorComponent);
                 }
             }
-            return cLocalUsedComponents;
+            return cUsedComponents;
         }
 
         private List<tblComponent> AlignSpecialControls_Primary(List<tblComponent> cUsedComponents)
         {
-            List<tblComponent> cLocalUsedComponents = cUsedComponents;
             int iHiddenFieldOffset = 0;
             int iExtraLeft = 0;
 
-            foreach (tblComponent cComponent in cLocalUsedComponents)
+            foreach (tblComponent cComponent in cUsedComponents)
             {
-                if (cComponent.ObjectType.Value == colObjectType.enObjectType.SuperComponent)
-                {
-                    foreach (tblSubComponent cSubComponent in cComponent.SubComponents)
-                    {
-                    }
-                }
-
                 if (cComponent.ObjectType.Value == colObjectType.enObjectType.WindowPrint)
                 {
                     // The print control takes the last 25 pixels of the toolbar row at top 0.
                     cComponent.SetProperty("PositionLeft", System.Convert.ToString(iWindowWidth - 25));
-                    cComponent.SetProperty("PositionTop", System.Convert.ToString(0));
+                    cComponent.SetProperty("PositionTop", "0");
                     cComponent.SetProperty("TabStop", "false");
                     cComponent.SetProperty("BackColor", "System - Toolbar");
                 }
                 else if (cComponent.ObjectType.Value == colObjectType.enObjectType.ToolbarLine)
                 {
-                    cComponent.SetProperty("PositionLeft", System.Convert.ToString(0));
-                    cComponent.SetProperty("PositionTop", System.Convert.ToString(24));
+                    cComponent.SetProperty("PositionLeft", "0");
+                    cComponent.SetProperty("PositionTop", "24");
                     // Toolbar line and window separator span the full width, so iWindowWidth must
                     // be set first.
                     cComponent.SetProperty("SizeWidth", System.Convert.ToString(iWindowWidth));
                 }
                 else if (cComponent.ObjectType.Value == colObjectType.enObjectType.WindowSeperator)
                 {
-                    cComponent.SetProperty("PositionLeft", System.Convert.ToString(0));
+                    cComponent.SetProperty("PositionLeft", "0");
                     // The window separator sits 26 pixels above the bottom, just above the 24
                     // pixel note and help row.
                     cComponent.SetProperty("PositionTop", System.Convert.ToString(this.iWindowHeight - 26));
@@ -378,11 +367,8 @@ namespace MiveRia.PribeTor
                     cComponent.SetProperty("PositionTop", System.Convert.ToString(this.iWindowHeight + 9 + iHiddenFieldOffset));
                     iHiddenFieldOffset = iHiddenFieldOffset + 19;
                 }
-                else
-                { 
-                }
             }
-            return cLocalUsedComponents;
+            return cUsedComponents;
         }
 
         public void BuildWindow(colWindowType.enWinType WindowType, string[] ComponentNames, out bool bError, out string sErrorMessage)

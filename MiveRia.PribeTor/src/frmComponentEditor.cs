@@ -63,10 +63,10 @@ namespace MiveRia.PribeTor
                     // The first column holds the position in cCurrentSubComponents. Its width is
                     // zero in the designer. Rows are added in list order, so a selected row index
                     // is also the list index used by edit and delete.
-                    ListViewItem tempItem = new ListViewItem(intSubComp.ToString());
-                    tempItem.SubItems.Add(cItem.SubComponentID.Value);
-                    tempItem.SubItems.Add(cItem.ObjectType.Value.ToString());
-                    lisSubComponents.Items.Add(tempItem);
+                    ListViewItem cItemRow = new ListViewItem(intSubComp.ToString());
+                    cItemRow.SubItems.Add(cItem.SubComponentID.Value);
+                    cItemRow.SubItems.Add(cItem.ObjectType.Value.ToString());
+                    lisSubComponents.Items.Add(cItemRow);
                     intSubComp++;
                 }
             }
@@ -297,7 +297,7 @@ namespace MiveRia.PribeTor
 
 
         // Start:   PromptSaveChanges
-        // Shows a messabox asking if the user wants to save their changes
+        // Shows a messagebox asking if the user wants to save their changes
         private DialogResult PromptSaveChanges()
         {
             return MessageBox.Show("You have unsaved changes. Would you like to save them now?", "Save changes?", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
