@@ -10,8 +10,8 @@ namespace MiveRia {
         static void Main(string[] sParams) {
             bool bRunWhenOpen = false;
 
-            System.Windows.Forms.Application.EnableVisualStyles();
-            System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
 
             // Null or empty arguments, or any first argument other than LOADUPDATES, turn on the
             // single-instance check.

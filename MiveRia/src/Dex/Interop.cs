@@ -554,7 +554,6 @@ namespace MiveRia.Dex
         /// </summary>
         public void CheckIfScriptWindowOpen(MiveRia pMiveRia)
         {
-            ParamHandler cProcessHandlerCopy = new ParamHandler(pMiveRia);
             string
                 sCode;
 
@@ -653,7 +652,6 @@ namespace MiveRia.Dex
 
         }
 
-        private delegate void GetCharsBeforeCaretDelegate();
         /// <summary>
         /// Sends up to 255 characters before the caret to the handler through SetKeyBuffer. Unlike
         /// insertion and the window check, it runs synchronously through ExecuteSanscript so that
@@ -1781,9 +1779,9 @@ namespace MiveRia.Dex
         /// </summary>
         internal void ExecuteSanscriptBackground(string sCode)
         {
-            var w = new BackgroundWorker();
-            w.DoWork += cExecutionBackgroundWorker_DoWork;
-            w.RunWorkerAsync(sCode);
+            BackgroundWorker cWorker = new BackgroundWorker();
+            cWorker.DoWork += cExecutionBackgroundWorker_DoWork;
+            cWorker.RunWorkerAsync(sCode);
         }
 
         /// <summary>
@@ -1825,7 +1823,7 @@ namespace MiveRia.Dex
                 try
                 {
                     short
-                        sResult;
+                        iResult;
 
                     // if the app isn't visible, it has probably bombed
                     if (cDynamics != null)
@@ -1856,10 +1854,10 @@ namespace MiveRia.Dex
 
                         // Registers the handler as the target of OLE_RunMethod calls made by
                         // scripts. A nonzero result is logged and the connection is kept.
-                        sResult = cDynamics.SetParamHandler(cParamHandler);
-                        if (sResult != 0)
+                        iResult = cDynamics.SetParamHandler(cParamHandler);
+                        if (iResult != 0)
                         {
-                            cMiveRia.cEventLog.LogEvent("COM: SetParamHandler: " + sResult.ToString());
+                            cMiveRia.cEventLog.LogEvent("COM: SetParamHandler: " + iResult.ToString());
                         }
 
                     }

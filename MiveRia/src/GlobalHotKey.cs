@@ -17,8 +17,8 @@ namespace MiveRia {
             // so the id is shared only by instances on the same thread.
             AtomName = System.Threading.Thread.CurrentThread.ManagedThreadId.ToString("X8") + GetType().FullName;
             HotKeyID = NativeMethods.GlobalAddAtom(AtomName);
-            // Modifier 1 is MOD_ALT and virtual key 73 is 'I', so the hotkey is Alt+I.
-            RegisterHotKey(Handle, HotKeyID, 1, 73);
+            // The hotkey is Alt+I.
+            RegisterHotKey(Handle, HotKeyID, (int)NativeMethods.ModifierKeys.MOD_ALT, (int)Keys.I);
         }
 
         public void Dispose() {

@@ -100,10 +100,10 @@ namespace MiveRia.Dex
         {
             lock (FunctionLock)
             {
-                string sLogicalName = sTableName.Substring(sTableName.IndexOf("\t") + 1);
-                TablePhysicalNameList.Add(sLogicalName);
-                string sPhysicalName = sTableName.Substring(0, sTableName.IndexOf("\t"));
-                TableNameList.Add(sPhysicalName);
+                string sPhysicalName = sTableName.Substring(sTableName.IndexOf("\t") + 1);
+                TablePhysicalNameList.Add(sPhysicalName);
+                string sTechnicalName = sTableName.Substring(0, sTableName.IndexOf("\t"));
+                TableNameList.Add(sTechnicalName);
             }
         }
         /// <summary>
