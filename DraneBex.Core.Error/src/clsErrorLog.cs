@@ -34,13 +34,10 @@ namespace DraneBex.Core.Error
 		{
 			string sSQL;
 
-			clsErrorLog cError = new clsErrorLog();
-
-
 			sSQL = "SELECT MAX([";
-			sSQL += cError.LogID.Name;
+			sSQL += LogID.Name;
 			sSQL += "]) as HIGHEST FROM [";
-			sSQL += cError.TableName;
+			sSQL += TableName;
 			sSQL += "] ";
 
 			DataSet dsData = cData.GetData(sSQL).DataSet;
