@@ -71,12 +71,10 @@ namespace Selbenix.Data.TableProcessor
             if (!cTP.TableExists())
             {
                 cTP.CreateTable();
-                cTP = null;
                 return true;
             }
             else
             {
-                cTP = null;
                 return false;
             }
         }
@@ -606,7 +604,6 @@ namespace Selbenix.Data.TableProcessor
             {
                 cData.CommitTransaction();
                 cData.Dispose();
-                cData = null;
                 cData = cMainData;
                 cMainData = null;
                 bRecordLocked = false;
@@ -686,7 +683,6 @@ namespace Selbenix.Data.TableProcessor
                 {
                     cData.CommitTransaction();
                     cData.Dispose();
-                    cData = null;
                     cData = cMainData;
                     cMainData = null;
                     bRecordLocked = false;
@@ -794,7 +790,6 @@ namespace Selbenix.Data.TableProcessor
                 {
                     cData.CommitTransaction();
                     cData.Dispose();
-                    cData = null;
                     cData = cMainData;
                     cMainData = null;
                     bRecordLocked = false;
@@ -852,7 +847,6 @@ namespace Selbenix.Data.TableProcessor
                 {
                     cData.CommitTransaction();
                     cData.Dispose();
-                    cData = null;
                     cData = cMainData;
                     cMainData = null;
                     bRecordLocked = false;
@@ -1026,7 +1020,6 @@ namespace Selbenix.Data.TableProcessor
 
             cData.RollbackTransaction();
             cData.Dispose();
-            cData = null;
             cData = cMainData;
             cMainData = null;
             bRecordLocked = false;
@@ -1748,7 +1741,6 @@ namespace Selbenix.Data.TableProcessor
                         OtherKeys = OtherKeys.TrimEnd(',') + ") ";
                     }
                 }
-                cPKs = null;
             }
 
             SQLStr = SQLStr.TrimEnd(',') + ") ";
